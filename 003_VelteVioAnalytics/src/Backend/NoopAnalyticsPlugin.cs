@@ -1,0 +1,10 @@
+namespace VelteVio.Analytics.Backend
+{
+    public class NoopAnalyticsPlugin : IAnalyticsPlugin
+    {
+        public void Event(AnalyticsFullEvent fullEvent)
+        {
+            // noop
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace VelteVio.Multiplayer
+{
+	/// <summary>
+	/// Byte-backed like RoomState; reordering the members changes the values sent.
+	/// </summary>
+	public enum SeatStatus : byte
+	{
+		Empty,
+		InvitePending,
+		PlayerSeated,
+		Bot
+	}
+}
