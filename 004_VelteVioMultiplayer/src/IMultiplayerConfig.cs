@@ -1,5 +1,9 @@
 namespace VelteVio.Multiplayer
 {
+    /// <summary>
+    /// Timeouts and recovery delays are floats, while room version and skill limits are whole
+    /// numbers.
+    /// </summary>
     public interface IMultiplayerConfig
     {
         float IncomingInviteTimeout { get; } 
@@ -11,6 +15,9 @@ namespace VelteVio.Multiplayer
         int MinimumSkillAllowed { get; }
         int BotSkill { get; }
 
+        /// <summary>
+        /// The first recovery attempt and later attempts use separate delays.
+        /// </summary>
         float FirstRecoverConnectionDelay { get; }
         float OtherRecoverConnectionDelay { get; }
     }
