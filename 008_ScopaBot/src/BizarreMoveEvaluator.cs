@@ -31,9 +31,9 @@ namespace Scopa.Bot
 		{
 			// Ace facts are computed once here, so an evaluator reflects the hand and history at
 			// construction time only.
-			this.haveAce = hand.Cards.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Asso) > 0;
+			this.haveAce = hand.Cards.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Ace) > 0;
 			
-			this.playedAces = history.PlayStack.Count(t => NM.Card.Get(t.card).Rank == (int)NM.Ranks.Asso);
+			this.playedAces = history.PlayStack.Count(t => NM.Card.Get(t.card).Rank == (int)NM.Ranks.Ace);
 			
 			// Holds the first history entry for the coin ace, or null if it has not been played
 			// yet.
@@ -58,10 +58,10 @@ namespace Scopa.Bot
 				res += benefit.GoldCard;
 			
 			// Track primiera opportunity
-			if (playedCard.Rank == (int)NM.Ranks.Sette 
-				|| playedCard.Rank == (int)NM.Ranks.Sei 
-				|| takens.Count(i => NM.Card.Get(i).Rank == (int)NM.Ranks.Sette) > 0 
-				|| takens.Count(i => NM.Card.Get(i).Rank == (int)NM.Ranks.Sei) > 0)
+			if (playedCard.Rank == (int)NM.Ranks.Seven 
+				|| playedCard.Rank == (int)NM.Ranks.Six 
+				|| takens.Count(i => NM.Card.Get(i).Rank == (int)NM.Ranks.Seven) > 0 
+				|| takens.Count(i => NM.Card.Get(i).Rank == (int)NM.Ranks.Six) > 0)
 			{
 				res += benefit.PrimieraCard;
 			}
@@ -94,8 +94,8 @@ namespace Scopa.Bot
 				if (playedGoldAce.player == history.CurrentPlayerIndex 
 				    || playedGoldAce.player == partner)
 				{
-					if (playedCard.Rank <= (int)NM.Ranks.Tre || 
-					takens.Count(t => NM.Card.Get(t).Rank <= (int)NM.Ranks.Tre) > 0)
+					if (playedCard.Rank <= (int)NM.Ranks.Three || 
+					takens.Count(t => NM.Card.Get(t).Rank <= (int)NM.Ranks.Three) > 0)
 					{
 						res += PossibleNapolaPoints(c, takens) * benefit.Napola;
 					}
@@ -103,8 +103,8 @@ namespace Scopa.Bot
 			}
 			else
 			{
-				if (playedCard.Rank <= (int)NM.Ranks.Tre || 
-				    takens.Count(t => NM.Card.Get(t).Rank <= (int)NM.Ranks.Tre) > 0)
+				if (playedCard.Rank <= (int)NM.Ranks.Three || 
+				    takens.Count(t => NM.Card.Get(t).Rank <= (int)NM.Ranks.Three) > 0)
 				{
 					res += PossibleNapolaPoints(c, takens) * benefit.Napola;
 				}
@@ -138,14 +138,14 @@ namespace Scopa.Bot
 			}
 			
 			// Calculate seven bonus
-			if ((this.IsCaptured(goldSeven.Id) && card.Rank == (int)NM.Ranks.Sette)
-			    || (this.IsCaptured(goldKing.Id) && card.Rank == (int)NM.Ranks.Re))
+			if ((this.IsCaptured(goldSeven.Id) && card.Rank == (int)NM.Ranks.Seven)
+			    || (this.IsCaptured(goldKing.Id) && card.Rank == (int)NM.Ranks.King))
 			{
 				res += benefit.Seven;
 			}
 			
-			if ((this.IsCaptured(goldTwo.Id) && card.Rank == (int)NM.Ranks.Due)
-			    || (this.IsCaptured(goldThree.Id) && card.Rank == (int)NM.Ranks.Tre))
+			if ((this.IsCaptured(goldTwo.Id) && card.Rank == (int)NM.Ranks.Two)
+			    || (this.IsCaptured(goldThree.Id) && card.Rank == (int)NM.Ranks.Three))
 			{
 				res += benefit.LowerCard;
 			}
@@ -156,7 +156,7 @@ namespace Scopa.Bot
 				if (playedGoldAce.player == history.CurrentPlayerIndex 
 				    || playedGoldAce.player == partner)
 				{
-					if (card.Rank <= (int)NM.Ranks.Tre)
+					if (card.Rank <= (int)NM.Ranks.Three)
 					{
 						res -= benefit.Napola;
 					}
@@ -164,7 +164,7 @@ namespace Scopa.Bot
 			}
 			else
 			{
-				if (card.Rank <= (int)NM.Ranks.Tre)
+				if (card.Rank <= (int)NM.Ranks.Three)
 				{
 					res -= benefit.Napola;
 				}
@@ -222,8 +222,8 @@ namespace Scopa.Bot
 			}
 			
 			// Evaluate lower card risk
-			if ((!IsCaptured(goldTwo.Id) && list.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Due) > 0) ||
-			    (!IsCaptured(goldThree.Id) && list.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Tre) > 0)) {
+			if ((!IsCaptured(goldTwo.Id) && list.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Two) > 0) ||
+			    (!IsCaptured(goldThree.Id) && list.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Three) > 0)) {
 				evaluation += benefit.LowerCard;
 			}
 			
@@ -242,7 +242,7 @@ namespace Scopa.Bot
 			// Track ace usage
 			float res = 0;
 			
-			bool isAce = card.Rank == (int)NM.Ranks.Asso;
+			bool isAce = card.Rank == (int)NM.Ranks.Ace;
 			
 			// The ace-sweep weight shrinks as aces get played. Example: with two played, the
 			// multiplier is AceTakesAll/2.
@@ -267,8 +267,8 @@ namespace Scopa.Bot
 				}
 				
 				if (takens.Count(t => NM.Card.Get(t).IsGold) > 0 ||
-				    takens.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Sette) > 0 ||
-				    takens.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Re) > 0)
+				    takens.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.Seven) > 0 ||
+				    takens.Count(t => NM.Card.Get(t).Rank == (int)NM.Ranks.King) > 0)
 				{
 					res += giveScopaMultiplier / 2;
 				}

@@ -14,10 +14,10 @@ namespace Scopa.Bot.MCTS
         /// Card.Get takes a zero-based rank, so rank 6 is the seven, 9 the king, 1 the two and 2
         /// the three of the gold suit.
         /// </summary>
-        private Card goldSeven = Card.Get(6, Suits.DENARI);
-        private Card goldKing = Card.Get(9, Suits.DENARI);
-        private Card goldTwo = Card.Get(1, Suits.DENARI);
-        private Card goldThree = Card.Get(2, Suits.DENARI);
+        private Card goldSeven = Card.Get(6, Suits.Golds);
+        private Card goldKing = Card.Get(9, Suits.Golds);
+        private Card goldTwo = Card.Get(1, Suits.Golds);
+        private Card goldThree = Card.Get(2, Suits.Golds);
         protected Game game;
         private IMCTSSimulation simulation;
         public ISScopaBotState(Game game, IMCTSSimulation sim)
