@@ -1,5 +1,4 @@
 using VelteVio.Rules;
-using VelteVio.Rules.Exceptions;
 
 namespace Scopa.Logic {
 	/// <summary>

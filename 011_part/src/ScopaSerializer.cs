@@ -309,15 +309,15 @@ public sealed class ScopaSerializer : ProtoBuf.Meta.TypeModel
         if (val5 != default(Scopa.Logic.MatchResult)) // explicit zero default
         {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Variant, writer);
-            // Wire numbers are fixed here independently of the enum's own values: NoOneWon=-1,
-            // PlayerOneWon=0, PlayerTwoWon=1, Draw=2. Adding a member means extending this switch,
+            // Wire numbers are fixed here independently of the enum's own values: Unfinished=-1,
+            // Won0=0, Won1=1, Draw=2. Adding a member means extending this switch,
             // the one in MatchState Read and both MatchResult methods, or writing it throws.
             switch (val5)
             {
                 // -1 as an int32 varint takes ten bytes on the wire.
-                case Scopa.Logic.MatchResult.NoOneWon: ProtoBuf.ProtoWriter.WriteInt32(-1, writer); break;
-                case Scopa.Logic.MatchResult.PlayerOneWon: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-                case Scopa.Logic.MatchResult.PlayerTwoWon: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
+                case Scopa.Logic.MatchResult.Unfinished: ProtoBuf.ProtoWriter.WriteInt32(-1, writer); break;
+                case Scopa.Logic.MatchResult.Won0: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
+                case Scopa.Logic.MatchResult.Won1: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
                 case Scopa.Logic.MatchResult.Draw: ProtoBuf.ProtoWriter.WriteInt32(2, writer); break;
                 default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, val5); break;
             }
@@ -389,9 +389,9 @@ public sealed class ScopaSerializer : ProtoBuf.Meta.TypeModel
                     tmp = reader.ReadInt32();
                     switch (tmp)
                     {
-                        case -1: value.matchResult = Scopa.Logic.MatchResult.NoOneWon; break;
-                        case 0: value.matchResult = Scopa.Logic.MatchResult.PlayerOneWon; break;
-                        case 1: value.matchResult = Scopa.Logic.MatchResult.PlayerTwoWon; break;
+                        case -1: value.matchResult = Scopa.Logic.MatchResult.Unfinished; break;
+                        case 0: value.matchResult = Scopa.Logic.MatchResult.Won0; break;
+                        case 1: value.matchResult = Scopa.Logic.MatchResult.Won1; break;
                         case 2: value.matchResult = Scopa.Logic.MatchResult.Draw; break;
                         default: reader.ThrowEnumException(typeof(Scopa.Logic.MatchResult), tmp); break;
                     }
@@ -567,9 +567,9 @@ public sealed class ScopaSerializer : ProtoBuf.Meta.TypeModel
         ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
         switch (value)
         {
-            case Scopa.Logic.MatchResult.NoOneWon: ProtoBuf.ProtoWriter.WriteInt32(-1, writer); break;
-            case Scopa.Logic.MatchResult.PlayerOneWon: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
-            case Scopa.Logic.MatchResult.PlayerTwoWon: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
+            case Scopa.Logic.MatchResult.Unfinished: ProtoBuf.ProtoWriter.WriteInt32(-1, writer); break;
+            case Scopa.Logic.MatchResult.Won0: ProtoBuf.ProtoWriter.WriteInt32(0, writer); break;
+            case Scopa.Logic.MatchResult.Won1: ProtoBuf.ProtoWriter.WriteInt32(1, writer); break;
             case Scopa.Logic.MatchResult.Draw: ProtoBuf.ProtoWriter.WriteInt32(2, writer); break;
             default: ProtoBuf.ProtoWriter.ThrowEnumException(writer, value); break;
         }
@@ -582,9 +582,9 @@ public sealed class ScopaSerializer : ProtoBuf.Meta.TypeModel
         var tmp = reader.ReadInt32();
         switch (tmp)
         {
-            case -1: result = Scopa.Logic.MatchResult.NoOneWon; break;
-            case 0: result = Scopa.Logic.MatchResult.PlayerOneWon; break;
-            case 1: result = Scopa.Logic.MatchResult.PlayerTwoWon; break;
+            case -1: result = Scopa.Logic.MatchResult.Unfinished; break;
+            case 0: result = Scopa.Logic.MatchResult.Won0; break;
+            case 1: result = Scopa.Logic.MatchResult.Won1; break;
             case 2: result = Scopa.Logic.MatchResult.Draw; break;
             default: reader.ThrowEnumException(typeof(Scopa.Logic.MatchResult), tmp); break;
         }
