@@ -54,7 +54,7 @@ namespace Scopa.Tests
         public void Handle_SerializesQueryCallsServiceAndReadsTypedReply()
         {
             var handler = new ServiceCallSerializer<VariantQuery, ABTestVariantDefinition>(
-                new JsonSerializer<VariantQuery>(), new JsonDeserializer<ABTestVariantDefinition>(), new Backend<VariantQuery>());
+                new JsonNetSerializer<VariantQuery>(), new JsonNetSerializer<ABTestVariantDefinition>(), new Backend<VariantQuery>());
 
             Exception error;
             var result = Run(handler, new VariantQuery { Definition = "shop" }, out error);
@@ -68,7 +68,7 @@ namespace Scopa.Tests
         public void DeltaHandle_AppliesReplyOntoDeltaBase()
         {
             var handler = new ServiceCallDeltaSerializer<VariantDeltaQuery, ABTestVariantDefinition>(
-                new JsonSerializer<VariantDeltaQuery>(), new JsonDeltaDeserializer<ABTestVariantDefinition>(), new Backend<VariantDeltaQuery>());
+                new JsonNetSerializer<VariantDeltaQuery>(), new JsonNetSerializer<ABTestVariantDefinition>(), new Backend<VariantDeltaQuery>());
             var query = new VariantDeltaQuery { Definition = "shop", DeltaBase = new ABTestVariantDefinition { definition = "shop", variant = "A" } };
 
             Exception error;
@@ -85,7 +85,7 @@ namespace Scopa.Tests
         public void Handle_SerializerOrServiceFailureRejectsWithoutThrowing(bool brokenQuery, bool backendDown)
         {
             var handler = new ServiceCallSerializer<IQuery<ABTestVariantDefinition>, ABTestVariantDefinition>(
-                new JsonSerializer<IQuery<ABTestVariantDefinition>>(), new JsonDeserializer<ABTestVariantDefinition>(),
+                new JsonNetSerializer<IQuery<ABTestVariantDefinition>>(), new JsonNetSerializer<ABTestVariantDefinition>(),
                 new Backend<IQuery<ABTestVariantDefinition>> { Down = backendDown });
             IQuery<ABTestVariantDefinition> query = brokenQuery ? new BrokenQuery() : new VariantQuery { Definition = "shop" };
 
