@@ -80,6 +80,17 @@ namespace Scopa.Tests
             Assert.Equal(new List<int> { 26 }, move.TakenCards);
         }
 
+        [Fact]
+        public void ISScopaNodeMatchesMovesByValue()
+        {
+            // Each deal builds new move objects: a node must know them as the child's move.
+            var root = new ISScopaNode(new BaseSelection());
+            root.AddChild(new ScopaMove { PlayerId = 1, PlayedCard = 8, Takens = new List<int> { 33, 34 } }, 1);
+            var same = new ScopaMove { PlayerId = 1, PlayedCard = 8, Takens = new List<int> { 34, 33 } };
+            var other = new ScopaMove { PlayerId = 1, PlayedCard = 8, Takens = new List<int> { 33 } };
+            Assert.Equal(new List<IBotMove> { other }, root.GetUntriedMove(new List<IBotMove> { same, other }));
+        }
+
         [Theory]
         [InlineData("classic")]
         [InlineData("bizarre")]
