@@ -37,9 +37,9 @@ namespace Scopa.Logic
         }
 
         /// <summary>
-        /// Example: starting Id 0, current Id 2, three players gives (|1 - 3| + 3) % 3 = 2.
+        /// Example: starting Id 1, current Id 0, four players gives (0 - 1 + 4) % 4 = 3.
         /// </summary>
-        public int CurrentPlayerIndex { get { return (Math.Abs(game.GameState.StartingPlayer.Id + 1 - (game.GameState.CurrentPlayer.Id + 1)) + game.MatchState.numberOfPlayers) % game.MatchState.numberOfPlayers; } }
+        public int CurrentPlayerIndex { get { return (game.GameState.CurrentPlayer.Id - game.GameState.StartingPlayer.Id + game.MatchState.numberOfPlayers) % game.MatchState.numberOfPlayers; } }
 
         ~GameHistory()
         {            
