@@ -73,7 +73,7 @@ namespace VelteVio.Multiplayer
         /// <summary>
         /// A room of a version outside the config's bounds is left again and the promise fails.
         /// </summary>
-        protected Promise<IMultiplayerInRoom> Enter(Promise<Room> joining)
+        Promise<IMultiplayerInRoom> Enter(Promise<Room> joining)
         {
             return joining.Then<IMultiplayerInRoom>(room =>
             {

@@ -20,7 +20,7 @@ namespace VelteVio.Multiplayer
         /// Where the client is; Connected holds in all but Disconnected, ConnectedToMaster in
         /// Master and Lobby.
         /// </summary>
-        protected enum Where { Disconnected, Master, Lobby, Room, Invited }
+        enum Where { Disconnected, Master, Lobby, Room, Invited }
 
         readonly IMultiplayerService service;
         readonly IMultiplayerConfig config;
@@ -138,13 +138,11 @@ namespace VelteVio.Multiplayer
 
         #region States
 
-        protected Where Current { get { return where; } }
-
         /// <summary>
         /// Leaves the states that do not hold at w before entering those that do, so a handler
         /// of an entered state never sees a left one still holding.
         /// </summary>
-        protected void GoTo(Where w)
+        void GoTo(Where w)
         {
             where = w;
             bool isConnected = w != Where.Disconnected, master = w == Where.Master || w == Where.Lobby;
