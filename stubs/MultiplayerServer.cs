@@ -1,8 +1,10 @@
 // Stand-in for the game's multiplayer server: one in-memory server shared by several clients, each
 // talking to it through its own IMultiplayerService (NewService). It keeps rooms, seats, users and
 // each room's game actions, and passes moves, match starts and ends, room and user property changes
-// and users joining and leaving to the other clients' listeners, synchronously on the caller's thread.
-// Invites, friends and messages are not served (NotSupportedException).
+// and users joining and leaving to the other clients' listeners, synchronously on the caller's thread;
+// also invites (made with an IInviteFactory), friends' online status, private notifications,
+// broadcasts and room list counts. LoseConnection makes a client lose its connection (and fail
+// reconnects); RecoverBegin/RecoverEnd calls are logged in Recoveries. Chat status is not served.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,12 +18,47 @@ namespace Scopa.Stubs
     {
         readonly List<Service> sessions = new List<Service>();
         readonly List<ServerRoom> rooms = new List<ServerRoom>();
-        int roomCount;
+        readonly List<Invite> invites = new List<Invite>();
+        readonly IInviteFactory inviteFactory;
+        int roomCount, inviteCount;
+
+        /// <summary>The arguments of every RecoverBegin and RecoverEnd call, in order.</summary>
+        public readonly List<EventArgs> Recoveries = new List<EventArgs>();
+
+        public MultiplayerServer(IInviteFactory inviteFactory = null)
+        {
+            this.inviteFactory = inviteFactory ?? new InviteFactory();
+        }
 
         /// <summary>A connection to this server whose callbacks go to listener.</summary>
         public IMultiplayerService NewService(IMultiplayerServiceListener listener)
         {
             return new Service(this, listener);
+        }
+
+        /// <summary>
+        /// The connection of that service drops (its seat stays, as on Disconnect) and its listener
+        /// is told; its next failedReconnects Connect calls fail.
+        /// </summary>
+        public void LoseConnection(IMultiplayerService service, int failedReconnects = 0)
+        {
+            var s = (Service)service;
+            s.FailConnects = failedReconnects;
+            s.Disconnect();
+            s.Listener.OnLostConnection();
+        }
+
+        class InviteFactory : IInviteFactory
+        {
+            public Invite CreateInvite(string friendId, Room currentRoom)
+            {
+                return new Invite { ReceiverId = friendId, RoomId = currentRoom.Id, RoomProperties = currentRoom.CustomProperties };
+            }
+
+            public Invite CreateInvite(string senderId, string roomId, IDictionary<string, object> roomProperties)
+            {
+                return new Invite { SenderId = senderId, RoomId = roomId, RoomProperties = roomProperties };
+            }
         }
 
         class ServerRoom
@@ -30,13 +67,17 @@ namespace Scopa.Stubs
             public readonly List<Move> Moves = new List<Move>();
         }
 
-        class Service : IMultiplayerService
+        class Service : IMultiplayerServiceRecover
         {
             readonly MultiplayerServer server;
             readonly IMultiplayerServiceListener listener;
+            readonly HashSet<string> friends = new HashSet<string>();
             User me;
             ServerRoom room, lastRoom;
             int nextMoveId;
+            public int FailConnects;
+
+            public IMultiplayerServiceListener Listener { get { return listener; } }
 
             public Service(MultiplayerServer server, IMultiplayerServiceListener listener)
             {
@@ -44,10 +85,22 @@ namespace Scopa.Stubs
                 this.listener = listener;
             }
 
+            /// <summary>Another connection of the same user is dropped and told its connection was stolen.</summary>
             public Promise Connect(User user)
             {
+                if (FailConnects > 0)
+                {
+                    FailConnects--;
+                    return Fail<object>("Cannot connect");
+                }
+                foreach (var old in server.sessions.Where(s => s.me.Id == user.Id).ToList())
+                {
+                    old.Disconnect();
+                    old.listener.OnConnectionStolen();
+                }
                 me = Copy(user);
                 server.sessions.Add(this);
+                ToFriends(ChatStatusCode.Online);
                 return Promise.Fulfilled();
             }
 
@@ -62,7 +115,20 @@ namespace Scopa.Stubs
                 lastRoom = room;
                 room = null;
                 server.sessions.Remove(this);
+                ToFriends(ChatStatusCode.Offline);
                 return Promise.Fulfilled();
+            }
+
+            void ToFriends(ChatStatusCode status)
+            {
+                foreach (var s in server.sessions.Where(s => s != this && s.friends.Contains(me.Id)).ToList())
+                    s.listener.OnFriendStatusChanged(me.Id, status);
+            }
+
+            void RoomListUpdated()
+            {
+                foreach (var s in server.sessions.ToList())
+                    s.listener.OnRoomListUpdated(server.rooms.Count);
             }
 
             public Promise<Room> CreateRoom(CreateRoomOptions o)
@@ -75,6 +141,7 @@ namespace Scopa.Stubs
                     Skill = o.Skill, Visible = o.Visible, CustomProperties = new Dictionary<string, object>(o.CustomProperties ?? new Dictionary<string, object>()),
                 } };
                 server.rooms.Add(r);
+                RoomListUpdated();
                 return Enter(r, 0);
             }
 
@@ -84,7 +151,9 @@ namespace Scopa.Stubs
                 var r = server.rooms.FirstOrDefault(x => x.P.Id == roomName);
                 if (r == null)
                     return Fail<Room>("No room " + roomName);
-                var seat = r.P.MatchOrder.ToList().FindIndex(s => s.Status == SeatStatus.Empty || s.Status == SeatStatus.InvitePending && s.UserId == me.Id);
+                var seat = r.P.MatchOrder.ToList().FindIndex(s => s.Status == SeatStatus.InvitePending && s.UserId == me.Id);
+                if (seat < 0)
+                    seat = r.P.MatchOrder.ToList().FindIndex(s => s.Status == SeatStatus.Empty);
                 return seat < 0 ? Fail<Room>("Room full") : Enter(r, seat);
             }
 
@@ -137,7 +206,10 @@ namespace Scopa.Stubs
                 ToRoom(false, l => l.OnRoomPropertiesChanged(new RoomProperties { MatchOrder = r.P.MatchOrder.ToList() }));
                 room = null;
                 if (r.P.Players.Count == 0 && !r.P.MatchOrder.Any(s => s.Status == SeatStatus.PlayerSeated))
+                {
                     server.rooms.Remove(r);
+                    RoomListUpdated();
+                }
             }
 
             /// <summary>Game actions are kept for rejoins; a PingSelf move goes back to its sender only.</summary>
@@ -161,15 +233,106 @@ namespace Scopa.Stubs
                 target.listener.OnKicked(reason);
             }
 
-            public Promise<Invite> InvitePlayer(string playerId) { throw new NotSupportedException(); }
-            public Promise CancelInvite(string friendId) { throw new NotSupportedException(); }
-            public Promise<Room> AcceptInvite(string friendId) { throw new NotSupportedException(); }
-            public Promise RefuseInvite(string friendId) { throw new NotSupportedException(); }
-            public bool AddFriends(string[] friendIds) { throw new NotSupportedException(); }
-            public bool RemoveFriends(string[] friendIds) { throw new NotSupportedException(); }
-            public bool SendPrivateNotification(string friendId, string message) { throw new NotSupportedException(); }
-            public bool SendBroadcast(byte[] message) { throw new NotSupportedException(); }
+            Service Online(string userId)
+            {
+                return server.sessions.FirstOrDefault(s => s.me.Id == userId);
+            }
+
+            /// <summary>The sender gets the invite made from its room, the receiver the one made from the room's data.</summary>
+            public Promise<Invite> InvitePlayer(string playerId)
+            {
+                var to = Online(playerId);
+                if (to == null || room == null)
+                    return Fail<Invite>("Cannot invite " + playerId);
+                var sent = server.inviteFactory.CreateInvite(playerId, new Room(Snapshot()));
+                var received = server.inviteFactory.CreateInvite(me.Id, room.P.Id, new Dictionary<string, object>(room.P.CustomProperties));
+                sent.Id = received.Id = "invite-" + ++server.inviteCount;
+                sent.SenderId = received.SenderId = me.Id;
+                sent.ReceiverId = received.ReceiverId = playerId;
+                server.invites.Add(sent);
+                to.listener.OnInviteReceived(received);
+                return Done(sent);
+            }
+
+            /// <summary>Removes the invite from sender to receiver and tells the other side with told.</summary>
+            Invite Answer(string senderId, string receiverId, Action<IMultiplayerServiceListener, string> told)
+            {
+                var invite = server.invites.FirstOrDefault(i => i.SenderId == senderId && i.ReceiverId == receiverId);
+                if (invite == null)
+                    return null;
+                server.invites.Remove(invite);
+                var other = Online(senderId == me.Id ? receiverId : senderId);
+                if (other != null)
+                    told(other.listener, invite.Id);
+                return invite;
+            }
+
+            public Promise CancelInvite(string friendId)
+            {
+                Answer(me.Id, friendId, (l, id) => l.OnInviteCanceled(id));
+                return Promise.Fulfilled();
+            }
+
+            /// <summary>Leaves the room it is in and joins the invited seat.</summary>
+            public Promise<Room> AcceptInvite(string friendId)
+            {
+                var invite = server.invites.FirstOrDefault(i => i.SenderId == friendId && i.ReceiverId == me.Id);
+                if (invite == null)
+                    return Fail<Room>("No invite from " + friendId);
+                if (room != null)
+                    Leave();
+                var joined = JoinRoom(invite.RoomId);
+                Answer(friendId, me.Id, (l, id) => l.OnInviteAccepted(id));
+                return joined;
+            }
+
+            public Promise RefuseInvite(string friendId)
+            {
+                Answer(friendId, me.Id, (l, id) => l.OnInviteRefused(id));
+                return Promise.Fulfilled();
+            }
+
+            /// <summary>Tells this client each new friend's status at once, then its changes.</summary>
+            public bool AddFriends(string[] friendIds)
+            {
+                foreach (var id in friendIds.Where(friends.Add))
+                    listener.OnFriendStatusChanged(id, Online(id) != null ? ChatStatusCode.Online : ChatStatusCode.Offline);
+                return true;
+            }
+
+            public bool RemoveFriends(string[] friendIds)
+            {
+                friends.ExceptWith(friendIds);
+                return true;
+            }
+
+            public bool SendPrivateNotification(string friendId, string message)
+            {
+                var to = Online(friendId);
+                if (to != null)
+                    to.listener.OnNotificationMessageReceived(me.Id, message);
+                return to != null;
+            }
+
+            /// <summary>Goes to every other connected client.</summary>
+            public bool SendBroadcast(byte[] message)
+            {
+                foreach (var s in server.sessions.Where(s => s != this).ToList())
+                    s.listener.OnBroadcastReceived(me.Id, message);
+                return true;
+            }
+
             public void SetChatStatus(ChatStatusCode statusCode) { throw new NotSupportedException(); }
+
+            public void RecoverBegin(RecoverStartEventArgs args)
+            {
+                server.Recoveries.Add(args);
+            }
+
+            public void RecoverEnd(RecoverEndEventArgs args)
+            {
+                server.Recoveries.Add(args);
+            }
 
             public Room GetCurrentRoom()
             {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Scopa.Tests
 {
-    public class MultiplayerTests
+    public partial class MultiplayerTests
     {
         readonly MultiplayerServer server = new MultiplayerServer();
         readonly Dictionary<IMultiplayer, IMultiplayerService> services = new Dictionary<IMultiplayer, IMultiplayerService>();
@@ -18,7 +18,7 @@ namespace Scopa.Tests
         {
             MultiplayerManager client = null;
             var service = server.NewService(new LazyMultiplayerServiceListener(() => client));
-            client = new MultiplayerManager(service);
+            client = new MultiplayerManager(service, timer: timer);
             services[client] = service;
             return client;
         }

@@ -26,6 +26,7 @@ namespace VelteVio.Multiplayer
         readonly IMultiplayerConfig config;
         readonly IRoomFactory roomFactory;
         readonly IBotFactory botFactory;
+        readonly IPromiseTimer timer;
 
         readonly MultiplayerState<IMultiplayerDisconnected> disconnected;
         readonly MultiplayerState<IMultiplayerConnected> connected;
@@ -38,11 +39,12 @@ namespace VelteVio.Multiplayer
 
         /// <summary>
         /// The service calls back this client; make it with a LazyMultiplayerServiceListener
-        /// when the service must exist first.
+        /// when the service must exist first. The timer times invites and recovery delays.
         /// </summary>
         public MultiplayerManager(IMultiplayerService service, IMultiplayerConfig config = null,
-            IRoomFactory roomFactory = null, IBotFactory botFactory = null)
+            IRoomFactory roomFactory = null, IBotFactory botFactory = null, IPromiseTimer timer = null)
         {
+            this.timer = timer ?? new PromiseTimer();
             this.service = service;
             this.config = config ?? new MultiplayerManagerConfig();
             this.roomFactory = roomFactory ?? new RoomFactory();
