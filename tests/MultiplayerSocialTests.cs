@@ -56,6 +56,17 @@ namespace Scopa.Tests
                 Assert.Equal(new Seat(SeatStatus.PlayerSeated, "b", "B", 3), Room(c).CurrentRoom<Room>().MatchOrder[seat]);
         }
 
+        [Fact]
+        public void InviteToRoomOfVersionNotAllowedFailsAndReturns()
+        {
+            var b = Connected("b");
+            var x = Connected("x");
+            Result(services[x].CreateRoom(new CreateRoomOptions { NumberOfPlayers = 2, Version = 1 }));
+            Result(services[x].InvitePlayer("b"));
+            Assert.Throws<InvalidOperationException>(() => Result(Result(b.InviteIncoming.Wait).AcceptInvite()));
+            Assert.True(b.ConnectedToMaster.Now && !b.InviteIncoming.Now && !b.InRoom.Now);
+        }
+
         [Theory]
         [InlineData("refuse")]
         [InlineData("cancel")]

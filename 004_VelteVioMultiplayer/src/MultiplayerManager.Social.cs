@@ -101,11 +101,16 @@ namespace VelteVio.Multiplayer
                 service.SetSeat(seat, Seat.Empty(), null);
         }
 
+        /// <summary>
+        /// When the room cannot be entered, the client goes back to where it was.
+        /// </summary>
         public Promise<IMultiplayerInRoom> AcceptInvite()
         {
             var invite = Interlocked.Exchange(ref incomingInvite, null);
             ResetMoves(0);
-            return Enter(service.AcceptInvite(invite.SenderId));
+            var entering = Enter(service.AcceptInvite(invite.SenderId));
+            entering.Catch(e => GoTo(beforeInvite));
+            return entering;
         }
 
         /// <summary>
