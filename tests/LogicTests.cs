@@ -220,6 +220,19 @@ namespace Scopa.Tests
             Assert.True(score.TotalScores.Sum() > 0);
         }
 
+        [Fact]
+        public void History_KeepsEachTableAsItWas()
+        {
+            var game = NewGame(3, new GameMode());
+            game.Process(new StartGame());
+            var s = game.GameState;
+            var dealt = s.Table.Cards.ToList();
+            int card = s.ZoneById(s.CurrentPlayer.Id).Cards[0];
+            game.Process(Play(s.CurrentPlayer.Id, card, (game.GetPossibilities(card).FirstOrDefault() ?? new List<int>()).ToArray()));
+            Assert.NotEqual(dealt, s.Table.Cards);
+            Assert.Equal(new[] { dealt, s.Table.Cards }, game.GameHistory.tables);
+        }
+
         static T RoundTrip<T>(T value)
         {
             var model = new ScopaSerializer();

@@ -82,8 +82,8 @@ namespace Scopa.Logic
             else if (e.GameStateChange is TurnStateChange)
             {
                 TurnStateChange turnStateChange = e.GameStateChange as TurnStateChange;
-                // Adds the table's card list after each turn change.
-                tables.Add(game.GameState.Table.Cards);
+                // Adds a copy of the table's cards after each turn change.
+                tables.Add(new List<int>(game.GameState.Table.Cards));
             }
             else if (e.GameStateChange is EndGame)
             {
