@@ -125,11 +125,19 @@ namespace Scopa.Tests
             nav.NavigateTo("game");
             nav.NavigateTo("menu");
             Stack<IPanel> saved = nav.GetHistory();
+            Assert.Same(menu, saved.Peek());
             nav.NavigateBack();
 
             nav.SetHistory(saved);
             Assert.Equal("menu", nav.CurrentPage);
-            Assert.Equal(new[] { "game", "menu" }, nav.GetHistory().Select(p => p.ID));
+            Assert.Equal(new[] { "menu", "game" }, nav.GetHistory().Select(p => p.ID));
+
+            // A history the caller builds, oldest pushed first, keeps its top as the current page.
+            var built = new Stack<IPanel>();
+            built.Push(home);
+            built.Push(game);
+            nav.SetHistory(built);
+            Assert.Equal("game", nav.CurrentPage);
         }
     }
 }

@@ -77,18 +77,17 @@ namespace VelteVio.Navigation
         public event EventHandler<TransitionEventArgs> EndTransition;
 
         /// <summary>
-        /// Rebuilding a stack from a stack's enumeration reverses it, so the returned copy has the
-        /// oldest panel on top. SetHistory reverses again, so a GetHistory result passed back
-        /// unchanged restores the original order.
+        /// A stack's enumeration runs top-first, so it is reversed before rebuilding: the copy keeps
+        /// the current page on top.
         /// </summary>
         public Stack<IPanel> GetHistory()
         {
-            return new Stack<IPanel>(history);
+            return new Stack<IPanel>(history.Reverse());
         }
 
         public void SetHistory(Stack<IPanel> history)
         {
-            this.history = new Stack<IPanel>(history);
+            this.history = new Stack<IPanel>(history.Reverse());
         }
 
         public Promise NavigateTo(string pageID, INavigationParameters navigationParameters = null, bool ignoreParams = true)
