@@ -98,6 +98,26 @@ namespace Scopa.Tests
             Assert.True(b.InviteIncoming.Now);
         }
 
+        [Theory]
+        [InlineData("restart")]
+        [InlineData("disconnect")]
+        [InlineData("kicked")]
+        public void RoomLeftWhileInvitedIsNotReturnedTo(string how)
+        {
+            var (a, b) = TwoInRoom(2);
+            var c = Connected("c");
+            Result(Result(c.ConnectedToMaster.Wait).CreateRoom(new CreateRoomOptions { NumberOfPlayers = 2 }));
+            Result(Room(c).InvitePlayer("b"));
+            if (how == "kicked")
+                services[a].KickPlayer("b", KickedReason.Alone);
+            else
+                Result(how == "restart" ? b.Restart() : Result(b.InviteIncoming.Wait).Disconnect());
+            Assert.Equal(how == "kicked", b.InviteIncoming.Now);
+            timer.Fire(15);
+            Assert.True(b.ConnectedToMaster.Now == (how == "kicked") && !b.InRoom.Now && !b.InviteIncoming.Now);
+            Assert.Equal(how == "disconnect" ? "PP" : "PE", Room(a).CurrentRoom<Room>().MatchOrder.ToShortString());
+        }
+
         [Fact]
         public void FriendsMessagesRoomListAndStolenConnection()
         {

@@ -220,7 +220,10 @@ namespace VelteVio.Multiplayer
         public void OnKicked(KickedReason reason)
         {
             currentRoom = null;
-            GoTo(Where.Master);
+            if (where == Where.Invited)
+                beforeInvite = Where.Master;
+            else
+                GoTo(Where.Master);
             KickedFromRoom.SafeInvoke(this, new SingleEventArgs<KickedReason>(reason));
         }
 

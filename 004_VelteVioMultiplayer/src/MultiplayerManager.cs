@@ -73,13 +73,14 @@ namespace VelteVio.Multiplayer
         /// </summary>
         public Promise<IMultiplayerDisconnected> Restart()
         {
-            var leaving = where == Where.Room ? service.LeaveRoom() : Promise.Fulfilled();
+            var leaving = currentRoom != null ? service.LeaveRoom() : Promise.Fulfilled();
             return leaving
                 .Then(() => where != Where.Disconnected ? service.Disconnect() : Promise.Fulfilled())
                 .Then<IMultiplayerDisconnected>(() =>
                 {
                     ResetMoves(0);
                     currentRoom = null;
+                    incomingInvite = null;
                     GoTo(Where.Disconnected);
                     return Fulfilled<IMultiplayerDisconnected>(this);
                 });
@@ -109,6 +110,7 @@ namespace VelteVio.Multiplayer
             return service.Disconnect().Then<IMultiplayerDisconnected>(() =>
             {
                 currentRoom = null;
+                incomingInvite = null;
                 GoTo(Where.Disconnected);
                 return Fulfilled<IMultiplayerDisconnected>(this);
             });
