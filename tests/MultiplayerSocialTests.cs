@@ -98,6 +98,15 @@ namespace Scopa.Tests
             Assert.True(b.InviteIncoming.Now);
         }
 
+        [Fact]
+        public void InviteThatFailsFreesTheSeat()
+        {
+            var a = Connected("a");
+            Result(Result(a.ConnectedToMaster.Wait).CreateRoom(new CreateRoomOptions { NumberOfPlayers = 2 }));
+            Assert.Throws<InvalidOperationException>(() => Result(Room(a).InvitePlayer("offline")));
+            Assert.Equal("PE", Room(a).CurrentRoom<Room>().MatchOrder.ToShortString());
+        }
+
         [Theory]
         [InlineData("restart")]
         [InlineData("disconnect")]

@@ -51,8 +51,9 @@ namespace VelteVio.Multiplayer
         #region Invites
 
         /// <summary>
-        /// Marks the seat (a free one picked at random when none is given) as invited; an
-        /// invite left unanswered for the config's OutgoingInviteTimeout is canceled.
+        /// Marks the seat (a free one picked at random when none is given) as invited, and frees
+        /// it again when the invite fails; an invite left unanswered for the config's
+        /// OutgoingInviteTimeout is canceled.
         /// </summary>
         public Promise<Invite> InvitePlayer(string playerId, int? seatNumber = null)
         {
@@ -61,7 +62,12 @@ namespace VelteVio.Multiplayer
                 var seats = currentRoom.MatchOrder;
                 var seat = seatNumber ?? Rng.Random(Enumerable.Range(0, seats.Length).Where(i => seats[i].Status == SeatStatus.Empty));
                 return service.SetSeat(seat, Seat.Invitation(playerId, LocalUser.Id), null);
-            }).Then(() => service.InvitePlayer(playerId)).Then(invite =>
+            }).Then(() =>
+            {
+                var inviting = service.InvitePlayer(playerId);
+                inviting.Catch(e => FreeInvitedSeat(playerId));
+                return inviting;
+            }).Then(invite =>
             {
                 lock (outgoingInvites)
                     outgoingInvites.Add(invite);
