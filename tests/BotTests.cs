@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Scopa.Bot;
 using Scopa.Bot.MCTS;
 using Scopa.Logic;
@@ -78,6 +79,15 @@ namespace Scopa.Tests
             var move = bot.CalculateMove(game.GameState.CurrentPlayer.Id, game);
             AssertValid(game, move);
             Assert.Equal(new List<int> { 26 }, move.TakenCards);
+        }
+
+        [Fact]
+        public void ISMCTSWeighsADropThatLeavesASweepAsBad()
+        {
+            // Four aces on the table: dropping the six of clubs leaves 10, which an unseen king sweeps.
+            var game = Arrange(NewGame(), new[] { 5, 9, 8 }, new[] { 0, 10, 20, 30 });
+            var moves = new ISScopaBotState(game, new RandomHeuristicSimulation(0f)).GetAvailableMoves(1);
+            Assert.True(moves.Single(m => m.PlayedCard == 5).Skew < 0);
         }
 
         [Fact]

@@ -276,7 +276,7 @@ namespace Scopa.Bot.MCTS
                     if (totalSum > 0 && totalSum <= 10)
                     {
                         //if among unknown cards there are possible script cards
-                        if (unknown.Count(c => Card.Get(c).Rank == totalSum) > 0)
+                        if (unknown.Count(c => Card.Get(c).Rank + 1 == totalSum) > 0)
                         {
                             move.Skew += bad;
                             continue;
