@@ -80,6 +80,17 @@ namespace Scopa.Tests
         }
 
         [Fact]
+        public void PageOverAPopupExitsThePageUnderIt()
+        {
+            nav.NavigateTo("game");
+            nav.NavigateTo("menu");
+            nav.NavigateTo("home");
+
+            Assert.Single(log, "exit game");
+            Assert.Equal("home", nav.CurrentPage);
+        }
+
+        [Fact]
         public void SamePageResolvesWithTheThreeEvents()
         {
             nav.NavigateTo("game");

@@ -262,7 +262,6 @@ namespace VelteVio.Navigation
 
                 // Only the not-back cases match here, so the isBack block inside can never run.
                 if ((!isBack && isCurrentPopup && isNextPopup)
-                    || (!isBack && isCurrentPopup && !isNextPopup)
                     || (!isBack && !isCurrentPopup && !isNextPopup))
                 {
                     if (isBack)
@@ -274,7 +273,10 @@ namespace VelteVio.Navigation
                     Console.WriteLine("[NAV] Done {0} {1}", isCurrentPopup, isBack);
                     return Promise.Fulfilled(null);
                 }
-                else if ((isBack && isCurrentPopup && isNextPopup)
+                // A full page over a popup also exits each panel the popup covered, down to the
+                // first full page.
+                else if ((!isBack && isCurrentPopup && !isNextPopup)
+                    || (isBack && isCurrentPopup && isNextPopup)
                     || (isBack && !isCurrentPopup && isNextPopup)
                     || (isBack && isCurrentPopup && !isNextPopup)
                     || (isBack && !isCurrentPopup && !isNextPopup))
