@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using VelteVio.CloudOps;
 using VelteVio.Foundation;
@@ -19,15 +20,22 @@ namespace Scopa.Tests
             public string Definition { get { throw new InvalidOperationException("unreadable"); } }
         }
 
-        public class VariantDeltaQuery : IDeltaQuery<ABTestVariantDefinition>
+        public class VariantDeltaQuery : IDeltaQuery<BadgedVariant>
         {
             public string Definition { get; set; }
-            public ABTestVariantDefinition DeltaBase { get; set; }
+            public BadgedVariant DeltaBase { get; set; }
+        }
+
+        public class BadgedVariant
+        {
+            public string definition;
+            public string variant;
+            public List<string> badges;
         }
 
         // The caller's transport to the backend: answers from the request it receives.
-        class Backend<TRequest> : ICallCloudService<TRequest, ABTestVariantDefinition>
-            where TRequest : IQuery<ABTestVariantDefinition>
+        class Backend<TRequest, TResponse> : ICallCloudService<TRequest, TResponse>
+            where TRequest : IQuery<TResponse>
         {
             public bool Down;
 
@@ -36,14 +44,15 @@ namespace Scopa.Tests
                 if (Down) throw new TimeoutException("backend down");
                 string definition = (string)JObject.Parse(serializedRequest)["Definition"];
                 var reply = new PromiseResolutionSource<string>();
-                reply.Fulfill(new JObject { ["variant"] = definition + "-B" }.ToString());
+                reply.Fulfill(new JObject { ["variant"] = definition + "-B", ["badges"] = new JArray("first-win", "scopa-master") }.ToString());
                 return reply.Promise;
             }
         }
 
-        static ABTestVariantDefinition Run<TRequest>(IQueryAsyncHandler<TRequest, ABTestVariantDefinition> handler, TRequest query, out Exception error)
+        static TResponse Run<TRequest, TResponse>(IQueryAsyncHandler<TRequest, TResponse> handler, TRequest query, out Exception error)
+            where TResponse : class
         {
-            ABTestVariantDefinition result = null;
+            TResponse result = null;
             Exception caught = null;
             handler.Handle(query).Then(r => { result = r; }).Catch(e => { caught = e; });
             error = caught;
@@ -54,7 +63,7 @@ namespace Scopa.Tests
         public void Handle_SerializesQueryCallsServiceAndReadsTypedReply()
         {
             var handler = new ServiceCallSerializer<VariantQuery, ABTestVariantDefinition>(
-                new JsonNetSerializer<VariantQuery>(), new JsonNetSerializer<ABTestVariantDefinition>(), new Backend<VariantQuery>());
+                new JsonNetSerializer<VariantQuery>(), new JsonNetSerializer<ABTestVariantDefinition>(), new Backend<VariantQuery, ABTestVariantDefinition>());
 
             Exception error;
             var result = Run(handler, new VariantQuery { Definition = "shop" }, out error);
@@ -67,9 +76,9 @@ namespace Scopa.Tests
         [Fact]
         public void DeltaHandle_AppliesReplyOntoDeltaBase()
         {
-            var handler = new ServiceCallDeltaSerializer<VariantDeltaQuery, ABTestVariantDefinition>(
-                new JsonNetSerializer<VariantDeltaQuery>(), new JsonNetSerializer<ABTestVariantDefinition>(), new Backend<VariantDeltaQuery>());
-            var query = new VariantDeltaQuery { Definition = "shop", DeltaBase = new ABTestVariantDefinition { definition = "shop", variant = "A" } };
+            var handler = new ServiceCallDeltaSerializer<VariantDeltaQuery, BadgedVariant>(
+                new JsonNetSerializer<VariantDeltaQuery>(), new JsonNetSerializer<BadgedVariant>(), new Backend<VariantDeltaQuery, BadgedVariant>());
+            var query = new VariantDeltaQuery { Definition = "shop", DeltaBase = new BadgedVariant { definition = "shop", variant = "A", badges = new List<string> { "first-win" } } };
 
             Exception error;
             var result = Run(handler, query, out error);
@@ -77,6 +86,7 @@ namespace Scopa.Tests
             Assert.Null(error);
             Assert.Equal("shop", result.definition);
             Assert.Equal("shop-B", result.variant);
+            Assert.Equal(new[] { "first-win", "scopa-master" }, result.badges);
         }
 
         [Theory]
@@ -86,7 +96,7 @@ namespace Scopa.Tests
         {
             var handler = new ServiceCallSerializer<IQuery<ABTestVariantDefinition>, ABTestVariantDefinition>(
                 new JsonNetSerializer<IQuery<ABTestVariantDefinition>>(), new JsonNetSerializer<ABTestVariantDefinition>(),
-                new Backend<IQuery<ABTestVariantDefinition>> { Down = backendDown });
+                new Backend<IQuery<ABTestVariantDefinition>, ABTestVariantDefinition> { Down = backendDown });
             IQuery<ABTestVariantDefinition> query = brokenQuery ? new BrokenQuery() : new VariantQuery { Definition = "shop" };
 
             Exception error;

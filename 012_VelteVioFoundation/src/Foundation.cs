@@ -83,7 +83,8 @@ namespace VelteVio.Foundation
         {
             if (deltaBase == null)
                 return FromJson(json);
-            JsonConvert.PopulateObject(json, deltaBase);
+            // A value in the reply replaces the base's (a list too); absent fields keep theirs.
+            JsonConvert.PopulateObject(json, deltaBase, new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
             return deltaBase;
         }
     }
