@@ -101,6 +101,23 @@ namespace Scopa.Tests
             Assert.Equal(new List<IBotMove> { other }, root.GetUntriedMove(new List<IBotMove> { same, other }));
         }
 
+        [Fact]
+        public void ScoponeRatesAMultiCardCaptureHigherOnTheStartingSide()
+        {
+            // The nine of golds (8) takes 33 and 34 (4 + 5): first the starting player, then its
+            // opponent with the same cards.
+            var game = Arrange(NewGame(true), new[] { 8, 1, 2 }, new[] { 33, 34, 26, 39 });
+            GameState st = game.GameState;
+            var weights = new BenefitPoints { Pairing = 1f };
+            var take = new Move { Card = 8, Takens = new List<int> { 33, 34 } };
+            float starter = new ScoponeMoveEvaluator(st, weights, game.GameHistory).EvaluateMove(take);
+
+            st.CurrentPlayer = st.Players[(st.StartingPlayer.Id + 1) % st.Players.Count];
+            Arrange(game, new[] { 8, 1, 2 }, new int[0]);
+            float opponent = new ScoponeMoveEvaluator(st, weights, game.GameHistory).EvaluateMove(take);
+            Assert.True(starter > opponent);
+        }
+
         [Theory]
         [InlineData("classic")]
         [InlineData("bizarre")]

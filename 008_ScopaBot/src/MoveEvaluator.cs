@@ -24,8 +24,8 @@ namespace Scopa.Bot
         protected int playerIndex;
         protected int partner;
         /// <summary>
-        /// True when the player is on the dealer's side; the dealer plays last, so the starting
-        /// player's side is the other one.
+        /// True when the player is on the dealer's side, the dealer being the starting player
+        /// (start-relative player 0).
         /// </summary>
         protected bool dealerTeam;
 
@@ -39,7 +39,7 @@ namespace Scopa.Bot
             int players = state.Players.Count;
             playerIndex = (state.CurrentPlayer.Id - state.StartingPlayer.Id + players) % players;
             partner = (playerIndex + 2) % players;
-            dealerTeam = state.CurrentPlayer.TeamId != state.StartingPlayer.TeamId;
+            dealerTeam = state.CurrentPlayer.TeamId == state.StartingPlayer.TeamId;
         }
 
         protected abstract float EvaluatePoints(int c, List<int> takens);
