@@ -99,6 +99,21 @@ namespace Scopa.Tests
         }
 
         [Fact]
+        public void AcceptAfterTheInviteTimedOutIsRejectedAndKeepsTheRoom()
+        {
+            var (a, b) = TwoInRoom(2);
+            var c = Connected("c");
+            Result(Result(c.ConnectedToMaster.Wait).CreateRoom(new CreateRoomOptions { NumberOfPlayers = 2 }));
+            Room(a).SendMove(new MoveToSend { Type = MoveType.GameAction });
+            Result(Room(c).InvitePlayer("b"));
+            var invited = Result(b.InviteIncoming.Wait);
+            timer.Fire(15);
+            Assert.Throws<InvalidOperationException>(() => Result(invited.AcceptInvite()));
+            Move move;
+            Assert.True(b.InRoom.Now && Room(b).ReceiveGameAction(out move));
+        }
+
+        [Fact]
         public void InviteThatFailsFreesTheSeat()
         {
             var a = Connected("a");

@@ -113,6 +113,8 @@ namespace VelteVio.Multiplayer
         public Promise<IMultiplayerInRoom> AcceptInvite()
         {
             var invite = Interlocked.Exchange(ref incomingInvite, null);
+            if (invite == null)
+                return Promise.Fulfilled().Then<IMultiplayerInRoom>(() => { throw new InvalidOperationException("No invite to accept"); });
             ResetMoves(0);
             var entering = Enter(service.AcceptInvite(invite.SenderId));
             entering.Catch(e => GoTo(beforeInvite));
