@@ -182,6 +182,13 @@ namespace Scopa.Tests
         [InlineData(3, true, true)]
         public void Possibilities_AreNeverRefused_AndWillBeScopaTellsTheSweep(int seed, bool scopone, bool aceTakesAll)
         {
+            // On a table of 2, 3 and 5: the five takes the five alone (not 2 + 3), the eight takes
+            // 3 + 5, the nine takes nothing.
+            var built = Build(new[] { 14, 17, 18 }, new[] { 15, 16, 19 }, new[] { 21, 22, 24 });
+            Assert.Equal(new List<List<int>> { new List<int> { 24 } }, built.GetPossibilities(14));
+            Assert.Equal(new List<List<int>> { new List<int> { 22, 24 } }, built.GetPossibilities(17));
+            Assert.Empty(built.GetPossibilities(18));
+
             var game = NewGame(seed, new GameMode { Scopone = scopone, AceTakesAll = aceTakesAll });
             game.Process(new StartGame());
             var s = game.GameState;
