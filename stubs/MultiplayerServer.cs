@@ -393,7 +393,7 @@ namespace Scopa.Stubs
 
             public Promise SetTurn(int nextTurn, string nextPlayer, int? timeout)
             {
-                return Set(new RoomProperties { CurrentTurn = nextTurn, TurnTimer = timeout });
+                return Set(new RoomProperties { CurrentTurn = nextTurn, TurnTimer = timeout ?? 0 });
             }
 
             public Promise UpdateCustomRoomProperties(IDictionary<string, object> customProperties)

@@ -155,6 +155,24 @@ namespace Scopa.Tests
         }
 
         [Fact]
+        public void TurnLeftToItsTimerRaisesUserTimedOut()
+        {
+            var (a, b) = TwoInRoom(2);
+            var timedOut = new List<string>();
+            a.Events.UserTimedOut += (s, e) => timedOut.Add("a " + e.Value);
+            b.Events.UserTimedOut += (s, e) => timedOut.Add("b " + e.Value);
+            Result(Room(a).StartMatch(new MatchInitializer()));
+            Room(a).SetTurn(1, "b", 2);
+            Room(a).SetTurn(0, "a", 3);
+            timer.Fire(2);
+            Assert.Empty(timedOut);
+            timer.Fire(3);
+            Room(a).SetTurn(1, "b", null);
+            timer.Fire(3);
+            Assert.Equal(new[] { "a 0", "b 0" }, timedOut);
+        }
+
+        [Fact]
         public void LeaveAndKickedFromRoom()
         {
             var (a, b) = TwoInRoom(2);

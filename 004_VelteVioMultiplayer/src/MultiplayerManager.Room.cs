@@ -16,6 +16,8 @@ namespace VelteVio.Multiplayer
         readonly Queue<Move> gameActions = new Queue<Move>();
         Room currentRoom;
         int nextGameActionId;
+        /// <summary>The room as the last turn setting left it.</summary>
+        Room turnSet;
 
         #region Entering and leaving rooms
 
@@ -254,6 +256,8 @@ namespace VelteVio.Multiplayer
                 return;
             var room = currentRoom = roomFactory.Create(old.With(properties));
             RaiseChanged(NumberOfPlayersChanged, old.NumberOfPlayers, room.NumberOfPlayers);
+            if (properties.CurrentTurn != null)
+                WaitForTurn(room);
             RaiseChanged(CurrentTurnChanged, old.CurrentTurn, room.CurrentTurn);
             RaiseChanged(TurnTimerChanged, old.TurnTimer, room.TurnTimer);
             RaiseChanged(RoomStateChanged, old.State, room.State);
@@ -265,6 +269,21 @@ namespace VelteVio.Multiplayer
                 .Where(k => !Equals(Value(old.CustomProperties, k), Value(room.CustomProperties, k))).ToList();
             if (keys.Count > 0)
                 CustomRoomPropertiesChanged.SafeInvoke(this, new RoomPropertiesChangedEventArgs { OldRoom = old, NewRoom = room, PropertiesChanged = keys });
+        }
+
+        /// <summary>
+        /// A turn set with a timer raises UserTimedOut once the timer's seconds pass, unless another
+        /// turn was set, the match changed or the client left the room meanwhile.
+        /// </summary>
+        void WaitForTurn(Room room)
+        {
+            turnSet = room;
+            if (room.TurnTimer > 0)
+                timer.WaitFor(room.TurnTimer).Then(() =>
+                {
+                    if (turnSet == room && currentRoom != null && currentRoom.Id == room.Id && currentRoom.CurrentMatchId == room.CurrentMatchId)
+                        UserTimedOut.SafeInvoke(this, new SingleEventArgs<int>(room.CurrentTurn));
+                });
         }
 
         void RaiseChanged<T>(EventHandler<ValueChangedEventArgs<T>> handler, T oldValue, T newValue)

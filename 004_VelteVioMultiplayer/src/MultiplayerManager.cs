@@ -39,7 +39,7 @@ namespace VelteVio.Multiplayer
 
         /// <summary>
         /// The service calls back this client; make it with a LazyMultiplayerServiceListener
-        /// when the service must exist first. The timer times invites and recovery delays.
+        /// when the service must exist first. The timer times invites, recovery delays and turns.
         /// </summary>
         public MultiplayerManager(IMultiplayerService service, IMultiplayerConfig config = null,
             IRoomFactory roomFactory = null, IBotFactory botFactory = null, IPromiseTimer timer = null)
