@@ -169,17 +169,18 @@ namespace Scopa.Tests
         [Theory]
         [InlineData(1, 2, 1)]
         [InlineData(2, 2, 0)]
-        public void PersistedEventsAreRetriedThenDeleted(int failures, int attempts, int delivered)
+        public void PersistedEventsAreRetriedAndDeletedOnceSent(int failures, int attempts, int delivered)
         {
             using (var collector = new Collector(FreePort()))
             {
                 var persistence = new MemoryPersistence();
                 persistence.Save(new StoredEvent("e1", "{\"type\":\"earlier\"}"));
                 collector.FailNext(failures);
-                CollectorPlugin(collector, persistence, 1, attempts);
+                // The later event's batch is sent once e1's batch has been handled.
+                Manager(Mario, null, CollectorPlugin(collector, persistence, 1, attempts)).Event(new MatchRematchEvent());
 
-                Eventually(() => persistence.Events.Count == 0);
-                Assert.Equal(delivered, collector.Bodies.Count);
+                var kept = delivered == 1 ? new string[0] : new[] { "e1" };
+                Eventually(() => collector.Bodies.Count == delivered + 1 && persistence.Load().Select(e => e.Id).SequenceEqual(kept));
             }
         }
     }

@@ -86,8 +86,41 @@ namespace Scopa.Tests
         {
             // Four aces on the table: dropping the six of clubs leaves 10, which an unseen king sweeps.
             var game = Arrange(NewGame(), new[] { 5, 9, 8 }, new[] { 0, 10, 20, 30 });
-            var moves = new ISScopaBotState(game, new RandomHeuristicSimulation(0f)).GetAvailableMoves(1);
-            Assert.True(moves.Single(m => m.PlayedCard == 5).Skew < 0);
+            var moves = new ISScopaBotState(game, new RandomHeuristicSimulation(0f)).GetAvailableMoves(10);
+            Assert.True(moves.Single(m => m.PlayedCard == 5).Skew < moves.Where(m => m.PlayedCard != 5).Min(m => m.Skew));
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void SkewedSelectionsPreferTheChildWithTheHigherWeight(int kind)
+        {
+            IMCTSSelection sel = kind == 1 ? new HeuristicSelection() : (IMCTSSelection)new RewardSkewSelection();
+            var node = new ISScopaNode(sel).AddChild(new ScopaMove { PlayerId = 0, PlayedCard = 1, Skew = 1 }, 0);
+            var low = new ScopaMove { PlayerId = 1, PlayedCard = 2, Skew = 0.5 };
+            var high = new ScopaMove { PlayerId = 1, PlayedCard = 3, Skew = 1.5 };
+            foreach (var move in new[] { low, high })
+            {
+                var child = node.AddChild(move, 1);
+                child.Visited = 1;
+                child.Reward = 1;
+            }
+            Assert.Same(high, node.SelectChild(new List<IBotMove> { low, high }).Move);
+        }
+
+        [Fact]
+        public void ISMCTSDealsTheUnseenCardsAnew()
+        {
+            // Two players: the opponent's hidden hand is drawn from its own cards and the deck.
+            var game = NewGame();
+            var state = new ISScopaBotState(game, new RandomHeuristicSimulation(0f));
+            var real = game.GameState.ZoneById(1 - game.GameState.CurrentPlayer.Id).Cards.OrderBy(c => c);
+            Assert.Contains(Enumerable.Range(0, 5).Select(i =>
+            {
+                var deal = state.CloneAndRandomize();
+                deal.DoMove(deal.GetAvailableMoves()[0]);
+                return deal.GetAvailableMoves().Select(m => m.PlayedCard).Distinct().OrderBy(c => c);
+            }), hand => !hand.SequenceEqual(real));
         }
 
         [Fact]

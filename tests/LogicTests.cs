@@ -257,6 +257,13 @@ namespace Scopa.Tests
         }
 
         [Fact]
+        public void ZoneReadsBackFromItsJson()
+        {
+            var zone = new Zone(3, new[] { 7, 26 });
+            Assert.Equal(Json(zone), Json(JsonConvert.DeserializeObject<Zone>(Json(zone))));
+        }
+
+        [Fact]
         public void ScopaSerializer_RoundTrips()
         {
             var play = Play(1, 23, 4, 15);

@@ -9,12 +9,13 @@ namespace Scopa.Tests
 {
     public class NavigationTests
     {
-        // A game screen: logs its entries and exits; Hold keeps its next OnEnter pending.
+        // A game screen: logs its entries and exits; Hold keeps its next OnEnter pending, Fail
+        // rejects it.
         class Panel : IPanel
         {
             readonly List<string> log;
             public Action Release;
-            public bool Hold;
+            public bool Hold, Fail;
 
             public Panel(string id, bool hidePrevious, List<string> log)
             {
@@ -30,6 +31,7 @@ namespace Scopa.Tests
             public Promise OnEnter()
             {
                 log.Add("enter " + ID);
+                if (Fail) return new Promise((resolve, reject) => reject(new InvalidOperationException()), null);
                 if (!Hold) return Promise.Fulfilled();
                 Hold = false;
                 return new Promise((resolve, reject) => { Release = resolve; }, null);
@@ -91,6 +93,19 @@ namespace Scopa.Tests
         }
 
         [Fact]
+        public void BackFromAPageOverAPopupReentersBoth()
+        {
+            nav.NavigateTo("game");
+            nav.NavigateTo("menu");
+            nav.NavigateTo("game");
+            log.Clear();
+            nav.NavigateBack();
+
+            Assert.Equal(new[] { "exit game", "enter game", "enter menu" }, log.Where(l => l.StartsWith("e") && !l.StartsWith("end")));
+            Assert.Equal("menu", nav.CurrentPage);
+        }
+
+        [Fact]
         public void SamePageResolvesWithTheThreeEvents()
         {
             nav.NavigateTo("game");
@@ -114,6 +129,19 @@ namespace Scopa.Tests
 
             Assert.IsType<KeyNotFoundException>(error);
             Assert.Equal("game", nav.CurrentPage);
+        }
+
+        [Fact]
+        public void FailedEnterRejectsAndQueueGoesOn()
+        {
+            nav.NavigateTo("game");
+            home.Fail = true;
+            Exception error = null;
+            nav.NavigateTo("home").Catch(e => error = e);
+            nav.NavigateTo("menu");
+
+            Assert.IsType<InvalidOperationException>(error);
+            Assert.Equal("menu", nav.CurrentPage);
         }
 
         [Fact]

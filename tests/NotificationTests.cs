@@ -34,6 +34,12 @@ namespace Scopa.Tests
             Assert.All(plugins, p => Assert.Null(((PushNotificationPlugin)p).Token));
 
             Assert.Null(new NotificationManager(null, receiver, local, plugins).RegisterPromise());
+            new NotificationManager(null, receiver, local, plugins).Register();
+
+            var bare = new NotificationManager(service, receiver, local, null);
+            Assert.NotNull(bare.RegisterPromise());
+            Assert.True(bare.Unregister());
+            Assert.Null(service.Token);
         }
 
         [Fact]

@@ -154,6 +154,7 @@ namespace VelteVio.Navigation
                     // ExitCurrentPanel ignores it on the back path, since every isBack case goes
                     // to ReprocessHistory.
                     ExitCurrentPanel(true, !history.Peek().HidePrevious)
+                        .Catch(navOp.rejectPromise)
                         .Finally(() => AfterNavigationOperation(navOp, true));
                 }
             }
@@ -219,11 +220,13 @@ namespace VelteVio.Navigation
                                 });
                                 return p;
                             })
+                            .Catch(navOp.rejectPromise)
                             .Finally(() =>
                             {
                                 Console.WriteLine("[NAV] Finally 2");
                                 // Finally runs on failure too, so the queue always advances. A
-                                // rejected exit or enter still resolves the caller's promise.
+                                // rejected exit or enter has already rejected the caller's promise,
+                                // which the first settlement keeps.
                                 AfterNavigationOperation(navOp, true);
                             });
                     }
@@ -240,6 +243,7 @@ namespace VelteVio.Navigation
                                 if (EndTransition != null)
                                     EndTransition(this, new TransitionEventArgs(startingPage, newPage.ID));
                             })
+                            .Catch(navOp.rejectPromise)
                             .Finally(() =>
                             {
                                 Console.WriteLine("[NAV] Finally popup");
@@ -301,9 +305,9 @@ namespace VelteVio.Navigation
             Stack<IPanel> tempStack = new Stack<IPanel>();
             foreach (IPanel p in history)
             {
-                // Skipping compares IDs, so another history entry with the same ID as leftPanel is
-                // also left out.
-                if (p.ID != leftPanel.ID) tempStack.Push(p);
+                // On back the left panel is already popped, so nothing is skipped. Forward, skipping
+                // compares IDs, so another history entry with the same ID as leftPanel is also left out.
+                if (isBack || p.ID != leftPanel.ID) tempStack.Push(p);
                 if (p.HidePrevious) break;
             }
 

@@ -85,8 +85,8 @@ namespace VelteVio.Notifications
         public void Register()
         {
             // This continuation chains on the one that assigns Token, so plugins receive the token
-            // only after it has been stored.
-            RegisterPromise().Then(() =>
+            // only after it has been stored. Without a service there is no promise and nothing to do.
+            RegisterPromise()?.Then(() =>
             {
                 foreach (var plugin in plugins)
                 {
@@ -131,10 +131,11 @@ namespace VelteVio.Notifications
             // whatever the native result is.
             Token = null;
 
-            foreach (var plugin in plugins)
-            {
-                plugin.Unregister();
-            }
+            if (plugins != null)
+                foreach (var plugin in plugins)
+                {
+                    plugin.Unregister();
+                }
 
             return native.UnregisterDevice();
         }

@@ -17,14 +17,14 @@ namespace Scopa.Bot
             //nombre de vegades q els parents han esgat pare
             float n_p = child.Available;
             double skew = 1;
-            if (parent.Move != null)
+            if (child.Move != null)
             {
-                skew = parent.Move.Skew;
+                skew = child.Move.Skew;
             }
             double reward = child.Reward;
             //xq estem trobant el MAX d'UCT a quins dels fills castigar
             double x_j = reward;
-            // A bias equal to the parent move's weight divided by visits is added. It fades as the
+            // A bias equal to the child move's weight divided by visits is added. It fades as the
             // child is visited more.
             double x_RAVE = skew / vdx_j;
             //Formula pura

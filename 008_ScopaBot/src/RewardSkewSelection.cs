@@ -16,12 +16,12 @@ namespace Scopa.Bot
             float vdx_j = child.Visited;
             //nombre de vegades q els parents han esgat pare
             float n_p = child.Available;
-            // The child's reward is scaled by the weight of the parent's move; the root has no
-            // move, so its factor is 1.
+            // The child's reward is scaled by the weight of the child's own move; a node with no
+            // move has the factor 1.
             double skew = 1;
-            if(parent.Move != null)
+            if(child.Move != null)
             {
-                skew = parent.Move.Skew;
+                skew = child.Move.Skew;
             }
             double reward = child.Reward * skew;
             //xq estem trobant el MAX d'UCT a quins dels fills castigar

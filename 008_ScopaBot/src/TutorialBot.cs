@@ -47,8 +47,8 @@ namespace Scopa.Bot
 			}
 
 			turnCounter++;
-			// Throws if the hand is empty, because indexing happens before play checks the count.
-			var res = play(zone.Cards[0]);
+			// An empty hand gives null, as play does.
+			var res = zone.Cards.Count == 0 ? null : play(zone.Cards[0]);
 			
 			return res;
 		}

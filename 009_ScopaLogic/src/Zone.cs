@@ -28,7 +28,7 @@ namespace Scopa.Logic {
 
 
 		[Newtonsoft.Json.JsonConstructorAttribute]
-		public Zone(int id, IEnumerable<int> collection) : this(id) {
+		public Zone(int id, [Newtonsoft.Json.JsonProperty("Cards")] IEnumerable<int> collection) : this(id) {
 			if (collection == null) throw new ArgumentNullException ("collection");
 			Cards = new List<int> (collection);
 		}

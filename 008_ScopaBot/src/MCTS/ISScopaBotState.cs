@@ -72,8 +72,8 @@ namespace Scopa.Bot.MCTS
         private double GetSkewValue(float n, int t)
         {
             // The weight grows with t and levels off towards 1. For example n = 1.5, t = 10 gives
-            // 10 / (-1/3 + 10), about 1.03; n = 0.5, t = 10 gives 10 / 11, about 0.91. A negative
-            // n makes (1 - n) / n negative, so n = -1 with t = 10 gives 10 / 8 = 1.25.
+            // 10 / (-1/3 + 10), about 1.03; n = 0.5, t = 10 gives 10 / 11, about 0.91; n = 0.1,
+            // t = 10 gives 10 / 19, about 0.53. At t = 1 the weight is n itself.
             double v = t / ((1f - n) / n + t);
             return v;
         }
@@ -124,7 +124,7 @@ namespace Scopa.Bot.MCTS
             double basic = GetSkewValue(1.5f, iterations);
             double important = GetSkewValue(1.2f, iterations);
             double notBad = GetSkewValue(0.5f, iterations);
-            double bad = GetSkewValue(-1f, iterations);
+            double bad = GetSkewValue(0.1f, iterations);
             /*
              * HYPOTHESIS: 
              * - in several stages of the game there are cards whose play would lead to the acquisition of 
@@ -583,9 +583,9 @@ namespace Scopa.Bot.MCTS
         }
 
         /// <summary>
-        /// The hands of everyone except the current player are pooled, shuffled, and dealt back
-        /// out, each player getting the number of cards they held before. The deck is then shuffled
-        /// as well. This way each iteration samples one possible deal of the hidden cards.
+        /// The hands of everyone except the current player are pooled with the deck, shuffled, and
+        /// dealt back out, each player getting the number of cards they held before; the rest go
+        /// back to the deck. This way each iteration samples one possible deal of the hidden cards.
         /// </summary>
         public IBotState CloneAndRandomize()
         {
@@ -616,6 +616,8 @@ namespace Scopa.Bot.MCTS
                     copy.GameState.ZoneById(i).RemoveCards(copy.GameState.ZoneById(i).Cards);
                 }
             }
+            cs.AddRange(copy.GameState.Deck.Cards);
+            copy.GameState.Deck.RemoveCards(copy.GameState.Deck.Cards);
             cs.Shuffle();
             List<int>[] pl = new List<int>[4];
             for (int i = 0; i < pl.Length; i++)
@@ -644,6 +646,7 @@ namespace Scopa.Bot.MCTS
                 }
             }
             //remix the deck
+            copy.GameState.Deck.AddCards(cs);
             copy.GameState.Deck.Cards.Shuffle();
             return new ISScopaBotState(copy, simulation);
         }

@@ -9,7 +9,7 @@ namespace VelteVio.Analytics.Backend.SolteVan
 {
     /// <summary>
     /// Persists each event, then sends it in batches; persisted events are removed once their batch
-    /// has been handled.
+    /// has been sent.
     /// </summary>
     public class VelteVioAnalyticsPlugin : IAnalyticsPlugin
     {
@@ -72,9 +72,10 @@ namespace VelteVio.Analytics.Backend.SolteVan
                         var data = events.Aggregate(new StringBuilder(), (sb, e) => sb.AppendLine(e.Data), sb => sb.ToString());
                         return Sender.Handle(new SendEventBatchCommand(data));
                     })
-                .Finally(() =>
+                .Then(() =>
                     {
-                        // Deletion runs whether the send fulfilled or failed.
+                        // Deletion runs only once the send fulfilled; a failed batch stays
+                        // persisted and is loaded again at the next start.
                         foreach (var e in events)
                             Persistence.Delete(e.Id);
                     })
