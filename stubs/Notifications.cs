@@ -1,4 +1,4 @@
-// Stand-ins for the device's notification services (006), which can't be had here: the push service
+// Stand-ins for the device's notification services (VelteVio.Notifications), which can't be had here: the push service
 // (hands out a device token), the notification receiver (delivers the payloads given to it), the
 // local notifications (keep what is scheduled) and a push plugin (keeps its token and topics).
 using System;
