@@ -13,8 +13,7 @@ namespace Scopa.Bot
       public ClassicMoveEvaluator (GameState state, BenefitPoints benefit, GameHistory history) : base(state, benefit, history) {}
 
       /// <summary>
-      /// Ranks are zero-based, so rank 6 is a seven and rank 5 a six. The gold and primiera bonuses
-      /// are added once, however many such cards are involved.
+      /// The gold and primiera bonuses are added once, however many such cards are involved.
       /// </summary>
       protected override float EvaluatePoints(int c, List<int> takens)
       {
@@ -43,8 +42,8 @@ namespace Scopa.Bot
             points += benefit.GoldCard;
 
          // For each primiera card to be taken add benefit
-         if (card.Rank.Equals(6) || card.Rank.Equals(5) || takens.Count(i => Card.Get(i).Rank.Equals(6)) > 0 ||
-             takens.Count(i => Card.Get(i).Rank.Equals(5)) > 0)
+         if (card.Rank.Equals((int)Ranks.Seven) || card.Rank.Equals((int)Ranks.Six) || takens.Count(i => Card.Get(i).Rank.Equals((int)Ranks.Seven)) > 0 ||
+             takens.Count(i => Card.Get(i).Rank.Equals((int)Ranks.Six)) > 0)
             points += benefit.PrimieraCard;
 
          // Hoard cards by rank
@@ -81,7 +80,7 @@ namespace Scopa.Bot
          int cardsWithTheSameRankCaptured = 0;
 
          //Add penalty for playing a Gold Card, or a 7 while the gold 7 has not been taken yet
-         if (card.IsGold || (card.Rank.Equals(6) && !IsCaptured(goldSeven.Id)))
+         if (card.IsGold || (card.Rank.Equals((int)Ranks.Seven) && !IsCaptured(goldSeven.Id)))
          {
             // Any seven is penalised for as long as the gold seven is uncaptured.
             points -= benefit.GoldCard;

@@ -29,7 +29,7 @@ namespace Scopa.Bot
             Card card = Card.Get(c);
             float points = 1;
 
-            bool aceTakesAll = state.GameMode.AceTakesAll && card.Rank.Equals(0);
+            bool aceTakesAll = state.GameMode.AceTakesAll && card.Rank.Equals((int)Ranks.Ace);
             if (aceTakesAll)
             {
                 // Here the ace's score is replaced, not added to. Only a capture of more than
@@ -66,8 +66,8 @@ namespace Scopa.Bot
                 points += benefit.GoldCard;
 
             // For each primiera card to be taken
-            if (card.Rank.Equals(6) || card.Rank.Equals(5) || takens.Count(i => Card.Get(i).Rank.Equals(6)) > 0 ||
-                takens.Count(i => Card.Get(i).Rank.Equals(5)) > 0)
+            if (card.Rank.Equals((int)Ranks.Seven) || card.Rank.Equals((int)Ranks.Six) || takens.Count(i => Card.Get(i).Rank.Equals((int)Ranks.Seven)) > 0 ||
+                takens.Count(i => Card.Get(i).Rank.Equals((int)Ranks.Six)) > 0)
                 points += benefit.PrimieraCard;
 
             return points;
@@ -81,7 +81,7 @@ namespace Scopa.Bot
             int cardsWithTheSameRankCaptured = 0;
 
             //Don't play gold cards or 7s, nor the king in gold king mode
-            if (card.IsGold || (card.Rank.Equals(6) || (state.GameMode.GoldKing && card.Rank.Equals(9))))
+            if (card.IsGold || (card.Rank.Equals((int)Ranks.Seven) || (state.GameMode.GoldKing && card.Rank.Equals((int)Ranks.King))))
             {
                 // This early return gives -1 to gold cards, sevens and gold-mode kings, whatever
                 // the table or hand.
@@ -186,7 +186,7 @@ namespace Scopa.Bot
             // not. Every other card scores 0.
             if (cardsOnTable.Count == 0) //TABLE EMPTY
             {
-                if (playedCard.Rank.Equals(0) && state.GameMode.AceTakesAll)
+                if (playedCard.Rank.Equals((int)Ranks.Ace) && state.GameMode.AceTakesAll)
                 {
                     return move.Takens.Count != 0 ? 1 : 2;
                 }

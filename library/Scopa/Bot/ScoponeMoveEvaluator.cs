@@ -27,9 +27,9 @@ namespace Scopa.Bot
 				reward += benefit.GoldCard;
 			}
 
-			// Rank is zero-based, so ranks 6 and 5 are the sevens and sixes counted for primiera.
-			// The bonus is added once, however many such cards are involved.
-			if (card.Rank.Equals (6) || card.Rank.Equals (5) || takens.Count (i => Card.Get (i).Rank.Equals (6)) > 0 || takens.Count (i => Card.Get (i).Rank.Equals (5)) > 0) {
+			// The sevens and sixes count for primiera. The bonus is added once, however many such cards
+			// are involved.
+			if (card.Rank.Equals ((int)Ranks.Seven) || card.Rank.Equals ((int)Ranks.Six) || takens.Count (i => Card.Get (i).Rank.Equals ((int)Ranks.Seven)) > 0 || takens.Count (i => Card.Get (i).Rank.Equals ((int)Ranks.Six)) > 0) {
 				reward += benefit.PrimieraCard;
 			}
 
@@ -94,7 +94,7 @@ namespace Scopa.Bot
 			}
 
 			// sto buttando un 7?
-			var has_seven = card.Rank == 6;
+			var has_seven = card.Rank == (int)Ranks.Seven;
 			var own_gold = hand.Cards.Contains (goldSeven.Id);
 
 			// A hand of five or more cards means the first half of the hand.
@@ -109,7 +109,7 @@ namespace Scopa.Bot
 							reward -= benefit.Seven;
 
 					} else {
-						var whoplayedlast = WhoPlayedLast (6);
+						var whoplayedlast = WhoPlayedLast ((int)Ranks.Seven);
 
 						if (history.playerHands [0].Count < 5) {
 							// ho buttato il 7 ma è giocata dal compagno?

@@ -32,11 +32,11 @@ namespace Scopa.Logic
             {
                 for (int i = 0; i < 2; i++)
                     yield return DrawCard(state, state.Table.Id);
-                // Picks the first deck card whose Rank is not 9, not the last one. The previous
+                // Picks the first deck card that is not a King, not the last one. The previous
                 // pick has already been applied, so the second pass finds a different card. The
                 // array is empty if no card qualifies.
                 for (int i = 0; i < 2; i++)
-                    yield return new CardStateChange { fromZone = state.Deck.Id, toZone = state.Table.Id, affectedCards = state.Deck.Cards.Where( c => !Card.Get(c).Rank.Equals(9)).Take(1).ToArray() };
+                    yield return new CardStateChange { fromZone = state.Deck.Id, toZone = state.Table.Id, affectedCards = state.Deck.Cards.Where( c => !Card.Get(c).Rank.Equals((int)Ranks.King)).Take(1).ToArray() };
             }
             (game as Game).MatchState.currentTurn++;
             // -1 means there was no previous player.
@@ -56,7 +56,7 @@ namespace Scopa.Logic
             // this card leaves the hand.
             bool matchFinished = state.IsLastCardInHand();
             bool gameFinished = matchFinished && state.Deck.Cards.Count == 0;
-            bool ace = state.GameMode.AceTakesAll && Card.Get(action.PlayedCard).Rank.Equals(0);
+            bool ace = state.GameMode.AceTakesAll && Card.Get(action.PlayedCard).Rank.Equals((int)Ranks.Ace);
 
             int destination = state.Table.Id;
             if(action.TakenCards.Count > 0 || ace)

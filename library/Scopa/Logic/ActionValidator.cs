@@ -71,7 +71,7 @@ namespace Scopa.Logic
                 }
 
                 // When AceTakesAll is on, an ace skips the sum check entirely.
-                bool ace = state.GameMode.AceTakesAll && playedCard.Rank.Equals(0);
+                bool ace = state.GameMode.AceTakesAll && playedCard.Rank.Equals((int)Ranks.Ace);
                 if (!ace && (takenSum != playedCard.Rank + 1))
                     return ActionValidity.TakenSumNotCorrect;
             }

@@ -69,9 +69,9 @@ namespace Scopa.Logic
                 }
 
                 CardStateChange cardStateChange = e.GameStateChange as CardStateChange;
-                // Only single-card moves into zone -1 that do not come from zone -2 count as
+                // Only single-card moves onto the table that do not come from the deck count as
                 // plays.
-                if (cardStateChange.fromZone != -2 && cardStateChange.toZone == -1 && cardStateChange.affectedCards.Length == 1)
+                if (cardStateChange.fromZone != (int)GameZone.Deck && cardStateChange.toZone == (int)GameZone.Table && cardStateChange.affectedCards.Length == 1)
                 {
                     playerHands[CurrentPlayerIndex].Add(cardStateChange.affectedCards[0]);
                     current.player = CurrentPlayerIndex;

@@ -85,14 +85,14 @@ namespace Scopa.Logic
                                       Cards = allCardsId.ToArray(),
                                       GoldSeven = allCardsId.Count(c =>
                                           Card.Get(c).IsGold &&
-                                          Card.Get(c).Rank.Equals(6)) == 1,
+                                          Card.Get(c).Rank.Equals((int)Ranks.Seven)) == 1,
                                       Golds = allCardsId.Where(c =>
                                           Card.Get(c).IsGold).ToArray(),
                                       Primiera = GetPrimieraIds(allCardsId.ToList()),
                                       Napola = GetNapolaIds(allCardsId),
                                       GoldKing = allCardsId.Count(c =>
                                           Card.Get(c).IsGold &&
-                                          Card.Get(c).Rank.Equals(9)) == 1,
+                                          Card.Get(c).Rank.Equals((int)Ranks.King)) == 1,
                                   };
             return teamScore;
         }

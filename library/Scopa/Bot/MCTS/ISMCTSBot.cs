@@ -10,8 +10,8 @@ namespace Scopa.Bot.MCTS {
 		public IMCTSSelection selection;
 		public IMCTSSimulation simulation;
 
-		private Card goldSeven = Card.Get(6, Suits.Golds);
-		private Card goldKing = Card.Get(9, Suits.Golds);
+		private Card goldSeven = Card.Get((int)Ranks.Seven, Suits.Golds);
+		private Card goldKing = Card.Get((int)Ranks.King, Suits.Golds);
 		private bool stop = false;
 
 		public ISMCTSBot(int i = 100, double e = 2, IMCTSSelection sel = null, IMCTSSimulation sim = null) {

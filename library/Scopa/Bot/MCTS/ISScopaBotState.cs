@@ -10,14 +10,10 @@ namespace Scopa.Bot.MCTS
     /// </summary>
     public class ISScopaBotState : IBotState
     {
-        /// <summary>
-        /// Card.Get takes a zero-based rank, so rank 6 is the seven, 9 the king, 1 the two and 2
-        /// the three of the gold suit.
-        /// </summary>
-        private Card goldSeven = Card.Get(6, Suits.Golds);
-        private Card goldKing = Card.Get(9, Suits.Golds);
-        private Card goldTwo = Card.Get(1, Suits.Golds);
-        private Card goldThree = Card.Get(2, Suits.Golds);
+        private Card goldSeven = Card.Get((int)Ranks.Seven, Suits.Golds);
+        private Card goldKing = Card.Get((int)Ranks.King, Suits.Golds);
+        private Card goldTwo = Card.Get((int)Ranks.Two, Suits.Golds);
+        private Card goldThree = Card.Get((int)Ranks.Three, Suits.Golds);
         protected Game game;
         private IMCTSSimulation simulation;
         public ISScopaBotState(Game game, IMCTSSimulation sim)
@@ -235,7 +231,7 @@ namespace Scopa.Bot.MCTS
                 * opponent that we can take more than
                 * one card
                 ***************/
-                if (playedCard.Rank == 6 || move.Takens.Count(t => Card.Get(t).Rank == 6) > 0)
+                if (playedCard.Rank == (int)Ranks.Seven || move.Takens.Count(t => Card.Get(t).Rank == (int)Ranks.Seven) > 0)
                 {
                     //if the player is taking card
                     if (move.Takens.Count > 0)
@@ -379,7 +375,7 @@ namespace Scopa.Bot.MCTS
                         };
                     }
                 }
-                if (playedCard.Rank == 6 || move.Takens.Count(t => Card.Get(t).Rank == 6) > 0)
+                if (playedCard.Rank == (int)Ranks.Seven || move.Takens.Count(t => Card.Get(t).Rank == (int)Ranks.Seven) > 0)
                 {
                     //this is useful to prevent scarts based on no card sum 10
                     //insert a second 6 card on the table so that oppo can't 
