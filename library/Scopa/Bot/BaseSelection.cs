@@ -7,7 +7,6 @@ namespace Scopa.Bot
     {
         public BaseSelection()
         {
-            return;
         }
 
         /// <summary>

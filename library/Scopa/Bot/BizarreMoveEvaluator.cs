@@ -192,8 +192,7 @@ namespace Scopa.Bot
 			
 			foreach (var card in list)
 			{
-				var tmp = NM.Card.Get(card);
-				if (tmp.IsGold)
+				if (NM.Card.Get(card).IsGold)
 					localRisk += this.RiskLosingCard(card, list);
 			}
 			

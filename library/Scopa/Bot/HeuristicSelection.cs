@@ -7,7 +7,6 @@ namespace Scopa.Bot
     {
         public HeuristicSelection()
         {
-            return;
         }
 
         public double UCT(IISTreeNode parent, IISTreeNode child, double exploration)

@@ -48,9 +48,7 @@ namespace Scopa.Bot
 
 			turnCounter++;
 			// An empty hand gives null, as play does.
-			var res = zone.Cards.Count == 0 ? null : play(zone.Cards[0]);
-			
-			return res;
+			return zone.Cards.Count == 0 ? null : play(zone.Cards[0]);
 		}
 
 		public void StopCalculate ()

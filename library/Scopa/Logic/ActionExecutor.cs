@@ -110,7 +110,7 @@ namespace Scopa.Logic
                 // The cast requires PreviousScore to be a List; the new score is appended to the
                 // match's own list.
                 var scores = (List<GameScore>)mState.PreviousScore;
-                var curScore = (ScoreCalculator.GetScoreCalculator()).CalculateGameScore(state);
+                var curScore = ScoreCalculator.GetScoreCalculator().CalculateGameScore(state);
                 scores.Add(curScore);
                 yield return new ScopaEndGame { score = curScore, PreviousScores = scores, Result = mState.GetMatchResult() };
             }

@@ -84,7 +84,7 @@ namespace Scopa.Logic {
 		}
 
 		public static List<int> AllCardsId = 
-			Enumerable.Range (0, NumberOfCards).Select (i => i).ToList ();
+			Enumerable.Range (0, NumberOfCards).ToList ();
 
 
 		public static Card GoldAce {

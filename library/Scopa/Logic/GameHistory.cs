@@ -81,7 +81,6 @@ namespace Scopa.Logic
             }
             else if (e.GameStateChange is TurnStateChange)
             {
-                TurnStateChange turnStateChange = e.GameStateChange as TurnStateChange;
                 // Adds a copy of the table's cards after each turn change.
                 tables.Add(new List<int>(game.GameState.Table.Cards));
             }

@@ -21,12 +21,11 @@ namespace Scopa.Logic
             // Team 0 is always scored from Scope0/Captured0 and team 1 from Scope1/Captured1, and
             // the total array keeps that order.
             TeamScore[] teamScores = new TeamScore[]{ CalculateTeamScore(gameState.Scope0, gameState.Captured0), CalculateTeamScore(gameState.Scope1, gameState.Captured1) };
-            GameScore gameScore = new GameScore
+            return new GameScore
                                   {
                                       teamScores = teamScores,
                                       TotalScores = CalculateTotalScores(teamScores, gameState)
                                   };
-            return gameScore;
         }
 
         private int[] CalculateTotalScores(TeamScore[] team, GameState state)
@@ -79,7 +78,7 @@ namespace Scopa.Logic
             // Union also removes duplicate ids, so a card present both in captures and sweeps is
             // counted once.
             List<int> allCardsId = captured.Cards.Union(scope.Cards).ToList();
-            TeamScore teamScore = new TeamScore
+            return new TeamScore
                                   {
                                       Scope = scope.Cards.ToArray(),
                                       Cards = allCardsId.ToArray(),
@@ -94,7 +93,6 @@ namespace Scopa.Logic
                                           Card.Get(c).IsGold &&
                                           Card.Get(c).Rank.Equals((int)Ranks.King)) == 1,
                                   };
-            return teamScore;
         }
 
         public int[] GetNapolaIds(List<int> cards)

@@ -73,9 +73,8 @@ namespace VelteVio.Analytics
             // Two classes with the same type and action share one entry here; the last one
             // resolved wins.
             this.eventTypeInfo[r] = new EventDefaultInfo(attr, DefaultIncludedContexts);
-            var andStore = r;
-            this.eventTypeCache[t] = andStore;
-            return andStore;
+            this.eventTypeCache[t] = r;
+            return r;
         }
 
         /// <summary>

@@ -211,14 +211,13 @@ namespace VelteVio.Navigation
 
                                 // The page is pushed only after OnEnter succeeds, so CurrentPage
                                 // stays on the old page during the transition.
-                                Promise p = newPage.OnEnter().Then(() =>
+                                return newPage.OnEnter().Then(() =>
                                 {
                                     Console.WriteLine("[NAV] After Enter {0}", newPage.ID);
                                     history.Push(newPage);
                                     if (EndTransition != null)
                                         EndTransition(this, new TransitionEventArgs(startingPage, newPage.ID));
                                 });
-                                return p;
                             })
                             .Catch(navOp.rejectPromise)
                             .Finally(() =>
@@ -260,7 +259,7 @@ namespace VelteVio.Navigation
             IPanel toExit = isBack ? history.Pop() : history.Peek();
             bool isCurrentPopup = !toExit.HidePrevious;
 
-            Promise p = toExit.OnExit().Then(() =>
+            return toExit.OnExit().Then(() =>
             {
                 Console.WriteLine("[NAV] After Exit of {0}. icp:{1}, ib:{2}, inp:{3}", toExit.ID, isCurrentPopup, isBack, isNextPopup);
 
@@ -292,7 +291,6 @@ namespace VelteVio.Navigation
                     return Promise.Fulfilled(null);
                 }
             });
-            return p;
         }
 
         /// <summary>
@@ -324,7 +322,7 @@ namespace VelteVio.Navigation
 
             // Each panel's OnEnter or OnExit runs only after the previous panel's promise settles.
             // On back, the covered stack is re-entered from the bottom page up.
-            Promise sequence = Promise.Sequence(tempStack
+            return Promise.Sequence(tempStack
                 .Select<IPanel, Func<Promise>>(p => () =>
                 {
                     Console.WriteLine("[NAV] Sequence {0}", p.ID);
@@ -346,7 +344,6 @@ namespace VelteVio.Navigation
                         });
                     }
                 }));
-            return sequence;
         }
 
         /// <summary>

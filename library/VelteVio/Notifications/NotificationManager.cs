@@ -107,14 +107,12 @@ namespace VelteVio.Notifications
                 System.Console.WriteLine("INotificationService is NULL in NotificationManager.Register()");
                 return null;
             }
-            Promise<string> RegisterDevice = native.RegisterDevice();
             // The returned promise is this continuation, so it settles only after Token has been
             // assigned.
-            Promise ASD = RegisterDevice.Then((string t) => {
+            return native.RegisterDevice().Then((string t) => {
                 Token = t;
                 System.Console.WriteLine("RECEIVED TOKEN IN NotificationManager: " + t);
             });
-            return ASD;
         }
 
         /// <summary>

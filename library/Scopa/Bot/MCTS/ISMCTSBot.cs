@@ -52,20 +52,18 @@ namespace Scopa.Bot.MCTS {
 					// gold king when the mode counts it. Because && binds tighter than ||, the two
 					// GoldKing checks apply only to their own terms.
 					if (Card.Get(c).Equals(goldSeven) || t.Contains(goldSeven.Id) || Card.Get(c).Equals(goldKing) && game.GameState.GameMode.GoldKing || t.Contains(goldKing.Id) && game.GameState.GameMode.GoldKing) {
-						var move = new PlayCard {
+						return new PlayCard {
 							PlayerId = player,
 							PlayedCard = c,
 							TakenCards = new List<int>(t)
 						};
-						return move;
 					}
 					else if (game.GameState.WillBeScopa(c, t)) {
-						var move = new PlayCard {
+						return new PlayCard {
 							PlayerId = player,
 							PlayedCard = c,
 							TakenCards = new List<int>(t)
 						};
-						return move;
 					}
 				}
 			}
@@ -74,23 +72,21 @@ namespace Scopa.Bot.MCTS {
 			// option, that option is forced.
 			if (zone.Cards.Count == 1) {
 				if (game.GameState.Table.Cards.Count == 0) {
-					var move = new PlayCard {
+					return new PlayCard {
 						PlayerId = player,
 						PlayedCard = zone.Cards[0],
 						TakenCards = new List<int>()
 					};
-					return move;
 				}
 				// If the single card has several capture options, or none while cards lie on the
 				// table, the search decides.
 				var possible = game.GetPossibilities(zone.Cards[0]);
 				if (possible.Count == 1) {
-					var move = new PlayCard {
+					return new PlayCard {
 						PlayerId = player,
 						PlayedCard = zone.Cards[0],
 						TakenCards = possible[0]
 					};
-					return move;
 				}
 			}
 
@@ -114,12 +110,10 @@ namespace Scopa.Bot.MCTS {
 			IBotState state = new ISScopaBotState(game, simulation);
 			IISTreeNode rootNode = creator.GenerateRootNode(state, selection);
 
-			int i;
 			// The number of iterations grows with hand size. For example, 100 iterations with 3
 			// cards in hand gives 300 determinizations.
 			int determination = Iterations * game.GameState.ZoneById(game.GameState.CurrentPlayer.Id).Cards.Count;
-			PlayCard action = null;
-			for (i = 1; i <= determination && !stop; i++) {
+			for (int i = 1; i <= determination && !stop; i++) {
 				IISTreeNode node = rootNode;
 				// Each iteration deals a new guess of the opponents' hidden cards, so the tree
 				// collects statistics over many possible hands.
@@ -156,12 +150,11 @@ namespace Scopa.Bot.MCTS {
 			}
 
 			var move = rootNode.GetBestMove() as ScopaMove;
-			action = new PlayCard {
+			return new PlayCard {
 				PlayerId = player,
 				PlayedCard = move.PlayedCard,
 				TakenCards = move.Takens
 			};
-			return action;
 		}
 	}
 

@@ -70,8 +70,7 @@ namespace Scopa.Bot.MCTS
             // The weight grows with t and levels off towards 1. For example n = 1.5, t = 10 gives
             // 10 / (-1/3 + 10), about 1.03; n = 0.5, t = 10 gives 10 / 11, about 0.91; n = 0.1,
             // t = 10 gives 10 / 19, about 0.53. At t = 1 the weight is n itself.
-            double v = t / ((1f - n) / n + t);
-            return v;
+            return t / ((1f - n) / n + t);
         }
 
         /// <summary>

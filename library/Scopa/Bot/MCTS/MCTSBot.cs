@@ -25,9 +25,7 @@ namespace Scopa.Bot.MCTS {
 			IBotState state = new ScopaBotState(game);
 			ITreeNode rootNode = creator.GenerateRootNode(state);
 
-			PlayCard action = null;
-			int i;
-			for (i = 0; i < Iterations && !stop; i++) {
+			for (int i = 0; i < Iterations && !stop; i++) {
 				ITreeNode node = rootNode;
 				IBotState board = state.Clone();
 
@@ -53,19 +51,17 @@ namespace Scopa.Bot.MCTS {
 				// Each node on the path is scored from the side of the player who made its move,
 				// so the parent picks children that are good for the mover.
 				while (node != null) {
-					double results = board.GetResults(node.WhoJustMoved);
-					node.Update(results);
+					node.Update(board.GetResults(node.WhoJustMoved));
 					node = node.Parent;
 				}
 			}
 
 			var move = rootNode.GetBestMove() as ScopaMove;
-			action = new PlayCard {
+			return new PlayCard {
 				PlayerId = player,
 				PlayedCard = move.PlayedCard,
 				TakenCards = move.Takens
 			};
-			return action;
 		}
 	}
 

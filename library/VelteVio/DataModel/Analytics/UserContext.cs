@@ -62,27 +62,27 @@ namespace VelteVio.DataModel.Analytics
 
         public virtual string user_id
         {
-            get { var u = getCurrentUser(); return u.UserId; }
+            get { return getCurrentUser().UserId; }
         }
 
         public virtual string user_name
         {
-            get { var u = getCurrentUser(); return u.Username; }
+            get { return getCurrentUser().Username; }
         }
 
         public virtual long coins
         {
-            get { var u = getCurrentUser(); return u.Coins; }
+            get { return getCurrentUser().Coins; }
         }
 
         public virtual long exp
         {
-            get { var u = getCurrentUser(); return u.Experience; }
+            get { return getCurrentUser().Experience; }
         }
 
         public virtual int lvl
         {
-            get { var u = getCurrentUser(); return u.Level; }
+            get { return getCurrentUser().Level; }
         }
 
         public virtual string join
@@ -98,14 +98,13 @@ namespace VelteVio.DataModel.Analytics
                     timestampFormat = "yyyy-MM-ddTHH:mm:ss.fffzzz";
                 }
 
-                var u = getCurrentUser();
-                return u.JoinDate.ToString(timestampFormat); 
+                return getCurrentUser().JoinDate.ToString(timestampFormat); 
             }
         }
 
         public virtual int cluster_id
         {
-            get { var u = getCurrentUser(); return u.ClusterId; }
+            get { return getCurrentUser().ClusterId; }
         }
 
         protected static void CheckNotEmpty(string value, string name)
