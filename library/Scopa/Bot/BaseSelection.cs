@@ -16,13 +16,13 @@ namespace Scopa.Bot
         public double UCT(IISTreeNode parent, IISTreeNode child, double exploration)
         {
             //valors de funcio UCT
-            float vdx_j = child.Visited;
+            float visited = child.Visited;
             //nombre de vegades q els parents han esgat pare
-            float n_p = child.Available;
+            float available = child.Available;
             //xq estem trobant el MAX d'UCT a quins dels fills castigar
-            double x_j = child.Reward;
+            double reward = child.Reward;
             //Formula pura
-            return x_j / vdx_j + exploration * Math.Sqrt(Math.Log(n_p) / vdx_j);
+            return reward / visited + exploration * Math.Sqrt(Math.Log(available) / visited);
         }
     }
 }

@@ -95,9 +95,9 @@ namespace Scopa.Bot
             {
                 if (DefendingNapola())
                 {
-                    int x = CurrentNapolaPoints();
-                    if (x < 3)
-                        return x - 3;
+                    int napolaPoints = CurrentNapolaPoints();
+                    if (napolaPoints < 3)
+                        return napolaPoints - 3;
                     return 0;
                 }
                 else
@@ -112,9 +112,9 @@ namespace Scopa.Bot
 
 
 
-            bool bellowFive = true;
+            bool belowFive = true;
             if(card.Rank < 3 && state.GameMode.Napola)
-                bellowFive = false;
+                belowFive = false;
 
             else 
                 foreach (int iteratingOnTableCard in state.Table.Cards)
@@ -124,37 +124,37 @@ namespace Scopa.Bot
                     {
                         // This sums zero-based ranks, not values: a three (rank 2) beside a six
                         // (rank 5) gives 7. Any such pair under 10, with at most two same-rank
-                        // cards captured, clears bellowFive.
+                        // cards captured, clears belowFive.
                         int cardSum = card.Rank + iteratingOnTableCardNumeric.Rank;
                         if (cardSum < 10 && cardsWithTheSameRankCaptured <= 2)
                         {
-                            bellowFive = false;
+                            belowFive = false;
                         }
                     }
                 }
 
-            int[] arr = new int[10]; //remeber: first element 0! (rank 0 ^^) 
+            int[] rankCounts = new int[10]; //remeber: first element 0! (rank 0 ^^) 
             int mostPresentRank = -1;
             int mostPresentNumber = -1;
             //count cards in your hand:
             foreach (int card_number in state.ZoneById(state.CurrentPlayer.Id).Cards)
             {
                 Card numericCard = Card.Get(card_number);
-                // arr is indexed by rank 0 to 9. Because of the strict >, the rank that first
-                // reaches the highest count wins a tie.
-                arr[numericCard.Rank]++;
-                if (arr[numericCard.Rank] > mostPresentNumber)
+                // rankCounts is indexed by rank 0 to 9. Because of the strict >, the rank that
+                // first reaches the highest count wins a tie.
+                rankCounts[numericCard.Rank]++;
+                if (rankCounts[numericCard.Rank] > mostPresentNumber)
                 {
-                    mostPresentNumber = arr[numericCard.Rank];
+                    mostPresentNumber = rankCounts[numericCard.Rank];
                     mostPresentRank = numericCard.Rank; 
                 }
             }
 
             // Only a card of the most common rank in hand scores 1: a value of five or less when
-            // bellowFive holds, otherwise seven or more. This method never returns more than 1.
+            // belowFive holds, otherwise seven or more. This method never returns more than 1.
             if (card.Rank == mostPresentRank)
             {
-                if (bellowFive)
+                if (belowFive)
                 {
                     points += (card.Rank >= 5 ? 0 : 1);
                 }

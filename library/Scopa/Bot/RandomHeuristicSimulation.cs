@@ -20,9 +20,9 @@ namespace Scopa.Bot
          */
         private float heuristicProbability = 1;
 
-        public RandomHeuristicSimulation(float hp)
+        public RandomHeuristicSimulation(float heuristicProbability)
         {
-            heuristicProbability = hp;
+            this.heuristicProbability = heuristicProbability;
         }
         /// <summary>
         /// The comparison sorts by weight in descending order, so the first element is the best

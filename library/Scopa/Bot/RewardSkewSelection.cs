@@ -12,9 +12,9 @@ namespace Scopa.Bot
         public double UCT(IISTreeNode parent, IISTreeNode child, double exploration)
         {
             //valors de funcio UCT
-            float vdx_j = child.Visited;
+            float visited = child.Visited;
             //nombre de vegades q els parents han esgat pare
-            float n_p = child.Available;
+            float available = child.Available;
             // The child's reward is scaled by the weight of the child's own move; a node with no
             // move has the factor 1.
             double skew = 1;
@@ -22,11 +22,10 @@ namespace Scopa.Bot
             {
                 skew = child.Move.Skew;
             }
-            double reward = child.Reward * skew;
             //xq estem trobant el MAX d'UCT a quins dels fills castigar
-            double x_j = reward;
+            double reward = child.Reward * skew;
             //Formula pura
-            return x_j / vdx_j + exploration * Math.Sqrt(Math.Log(n_p) / vdx_j);
+            return reward / visited + exploration * Math.Sqrt(Math.Log(available) / visited);
         }
     }
 }

@@ -94,18 +94,18 @@ namespace Scopa.Bot
 			}
 
 			// sto buttando un 7?
-			var has_seven = card.Rank == (int)Ranks.Seven;
-			var own_gold = hand.Cards.Contains (goldSeven.Id);
+			var playsSeven = card.Rank == (int)Ranks.Seven;
+			var holdsGoldSeven = hand.Cards.Contains (goldSeven.Id);
 
 			// A hand of five or more cards means the first half of the hand.
 			if (history.playerHands [history.CurrentPlayerIndex].Count >= 5) {
 
-				if (has_seven == true) {
+				if (playsSeven == true) {
 					// peso maggiormente la mano del dealer, per questo penalizzo maggiormente se butto il 7
-					if (own_gold == true) {
+					if (holdsGoldSeven == true) {
 						reward += benefit.Seven;
 
-						if (has_seven == true)
+						if (playsSeven == true)
 							reward -= benefit.Seven;
 
 					} else {
@@ -123,7 +123,7 @@ namespace Scopa.Bot
 				// ultima parte della patita, dove il dealer non ha più carte in mano
 
 				// ho buttato il 7!? si potrebbe però fare giocare il compagno
-				if (has_seven == true) {
+				if (playsSeven == true) {
 					reward -= benefit.Seven;
 				}
 			}

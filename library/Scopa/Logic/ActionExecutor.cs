@@ -48,9 +48,9 @@ namespace Scopa.Logic
             if (!(game is Game))
                 throw new ArgumentException("game is not a valid instance");
             var state = (game as Game).GameState;
-            var mState = (game as Game).MatchState;
+            var matchState = (game as Game).MatchState;
             // Teams follow player id parity: even ids use the team 0 piles.
-            var playerScoope = action.PlayerId % 2 == 0 ? state.Scope0 : state.Scope1;
+            var scopePile = action.PlayerId % 2 == 0 ? state.Scope0 : state.Scope1;
             var capturedPile = action.PlayerId % 2 == 0 ? state.Captured0 : state.Captured1;
             // These run before any change is applied, so they describe the hand and deck before
             // this card leaves the hand.
@@ -84,7 +84,7 @@ namespace Scopa.Logic
                     else
                     {
                         if (!gameFinished)
-                            destination = playerScoope.Id;
+                            destination = scopePile.Id;
                         else
                             destination = capturedPile.Id;
                     }
@@ -109,10 +109,10 @@ namespace Scopa.Logic
             {
                 // The cast requires PreviousScore to be a List; the new score is appended to the
                 // match's own list.
-                var scores = (List<GameScore>)mState.PreviousScore;
+                var scores = (List<GameScore>)matchState.PreviousScore;
                 var curScore = ScoreCalculator.GetScoreCalculator().CalculateGameScore(state);
                 scores.Add(curScore);
-                yield return new ScopaEndGame { score = curScore, PreviousScores = scores, Result = mState.GetMatchResult() };
+                yield return new ScopaEndGame { score = curScore, PreviousScores = scores, Result = matchState.GetMatchResult() };
             }
             //End of Game. Drawing newCards
             else if (!state.GameMode.Scopone && matchFinished)

@@ -38,10 +38,10 @@ namespace Scopa.Logic
             // The result and previous scores exist only on ScopaEndGame.
             if (!(change is ScopaEndGame)) { throw new ArgumentException("chabge is not a valid instance"); }
             GameState state = (game as Game).GameState;
-            MatchState state2 = (game as Game).MatchState;
+            MatchState matchState = (game as Game).MatchState;
             // The match records take the end-game values before the game is flagged finished.
-            state2.PreviousScore = (change as ScopaEndGame).PreviousScores; 
-            state2.matchResult = (change as ScopaEndGame).Result;
+            matchState.PreviousScore = (change as ScopaEndGame).PreviousScores; 
+            matchState.matchResult = (change as ScopaEndGame).Result;
             state.FinishedGame = true;
         }
     }

@@ -88,17 +88,17 @@ namespace Scopa.Logic
                         string.Format("Expecting a valid action, received {0} ({1})",
                                       Validate(action),
                                       action));
-                ExecutedAction ha = new ExecutedAction();
+                ExecutedAction executed = new ExecutedAction();
                 // If the sequence throws partway, the changes already applied stay, and the action
                 // is not pushed, so it cannot be undone.
                 foreach (IGameStateChange change in action.Accept(actionExecutor, this))
                 {
-                    Process(change, ha.changes);
+                    Process(change, executed.changes);
                 }
                 // CanUndo looks only at the latest action, so a non-undoable one also blocks
                 // undoing everything before it.
-                ha.undoable = action.Undoable;
-                history.Push(ha);
+                executed.undoable = action.Undoable;
+                history.Push(executed);
 
             }
             finally
@@ -125,10 +125,10 @@ namespace Scopa.Logic
             if (!CanUndo())
                 return;
 
-            ExecutedAction ea = history.Pop();
+            ExecutedAction executed = history.Pop();
             // Enumerating a Stack yields newest first, so changes are reverted in reverse order of
             // application.
-            foreach (var change in ea.changes)
+            foreach (var change in executed.changes)
             {
                 UndoChange(change);
                 OnGameStateChange(change, true);

@@ -104,14 +104,14 @@ namespace Scopa.Logic
                                 Card.Get(i).IsGold).ToList();
             goldIds.Sort();
             List<int> napola = new List<int>();
-            Card t = Card.GoldAce;
+            Card expected = Card.GoldAce;
 
             // per ogni oro controlla se può fare parte della napola
             foreach (int anId in goldIds)
             {
-                if (Card.Get(anId).Equals(t))
+                if (Card.Get(anId).Equals(expected))
                 {
-					t = Card.Get(t.Id+1);
+					expected = Card.Get(expected.Id+1);
                     napola.Add(anId);
                 }
                 else
@@ -129,14 +129,14 @@ namespace Scopa.Logic
             goldIds.Sort();
             int napola = 0;
             bool hasNapola = false;
-            Card t = Card.GoldAce;
+            Card expected = Card.GoldAce;
 
             // per ogni oro controlla se può fare parte della napola
             foreach (int anId in goldIds)
             {
-                if (Card.Get(anId).Equals(t))
+                if (Card.Get(anId).Equals(expected))
                 {
-					t = Card.Get(t.Id + 1);
+					expected = Card.Get(expected.Id + 1);
                     napola++;
                     if (napola == 3)
                         hasNapola = true;

@@ -68,9 +68,9 @@ namespace VelteVio.Analytics
                 from n in requestedContextNames
                 where !this.Contexts.ContainsKey(n)
                 select n;
-            var carr = unknownContextName.ToArray();
-            if (carr.Length > 0)
-                throw new AnalyticsConfigurationException(String.Format("Unknown context name(s): {0}", String.Join(", ", carr)));
+            var unknownNames = unknownContextName.ToArray();
+            if (unknownNames.Length > 0)
+                throw new AnalyticsConfigurationException(String.Format("Unknown context name(s): {0}", String.Join(", ", unknownNames)));
 
             var contextArray = (
                 from k in requestedContextNames

@@ -40,7 +40,7 @@ namespace VelteVio.Navigation
         /// </summary>
         public NavigationManager(string defaultPanelID, params IPanel[] panels)
         {
-            bool pinned = false;
+            bool defaultFound = false;
             if (panels == null)
                 throw new NullReferenceException("Panels can't be null.");
 
@@ -49,13 +49,13 @@ namespace VelteVio.Navigation
                 if (p.ID != null)
                 {
                     panelsMap.Add(p.ID, p);
-                    pinned = pinned || p.ID == defaultPanelID;
+                    defaultFound = defaultFound || p.ID == defaultPanelID;
                 }
             }
 
             // Falls back to the first map entry when defaultPanelID matches no panel. Dictionary
             // order is not guaranteed, so that choice is not stable.
-            if (pinned)
+            if (defaultFound)
                 onEmptyHistoryID = defaultPanelID;
             else if (panelsMap.Count > 0)
                 onEmptyHistoryID = panelsMap.First().Key;

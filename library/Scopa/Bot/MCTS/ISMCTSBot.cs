@@ -14,16 +14,16 @@ namespace Scopa.Bot.MCTS {
 		private Card goldKing = Card.Get((int)Ranks.King, Suits.Golds);
 		private bool stop = false;
 
-		public ISMCTSBot(int i = 100, double e = 2, IMCTSSelection sel = null, IMCTSSimulation sim = null) {
-			Iterations = i;
-			Exploration = e;
+		public ISMCTSBot(int iterations = 100, double exploration = 2, IMCTSSelection selection = null, IMCTSSimulation simulation = null) {
+			Iterations = iterations;
+			Exploration = exploration;
 			random = new Random();
 
-			if (sel == null) selection = new BaseSelection();
-			else selection = sel;
+			if (selection == null) this.selection = new BaseSelection();
+			else this.selection = selection;
 
-			if (sim == null) simulation = new RandomHeuristicSimulation(0f);
-			else simulation = sim;
+			if (simulation == null) this.simulation = new RandomHeuristicSimulation(0f);
+			else this.simulation = simulation;
 		}
 
 		public int Iterations
@@ -112,8 +112,8 @@ namespace Scopa.Bot.MCTS {
 
 			// The number of iterations grows with hand size. For example, 100 iterations with 3
 			// cards in hand gives 300 determinizations.
-			int determination = Iterations * game.GameState.ZoneById(game.GameState.CurrentPlayer.Id).Cards.Count;
-			for (int i = 1; i <= determination && !stop; i++) {
+			int determinizations = Iterations * game.GameState.ZoneById(game.GameState.CurrentPlayer.Id).Cards.Count;
+			for (int i = 1; i <= determinizations && !stop; i++) {
 				IISTreeNode node = rootNode;
 				// Each iteration deals a new guess of the opponents' hidden cards, so the tree
 				// collects statistics over many possible hands.
@@ -168,11 +168,11 @@ namespace Scopa.Bot.MCTS {
 	}
 
 	public class ISScopaNode : IISTreeNode {
-		private List<IISTreeNode> childrens;
+		private List<IISTreeNode> children;
 		private IMCTSSelection selection;
 
 		public ISScopaNode(IISTreeNode parent = null, IBotMove move = null, int player = -1) {
-			childrens = new List<IISTreeNode>();
+			children = new List<IISTreeNode>();
 
 			Visited = 0;
 			Reward = 0;
@@ -185,7 +185,7 @@ namespace Scopa.Bot.MCTS {
 		public ISScopaNode(IMCTSSelection sel) : this(null, null) => selection = sel;
 
 		public List<IBotMove> GetUntriedMove(List<IBotMove> moves) {
-			var triedMoves = childrens.Select(c => c.Move).ToList();
+			var triedMoves = children.Select(c => c.Move).ToList();
 			List<IBotMove> legalMoves = new List<IBotMove>();
 			// Moves are matched with List.Contains, so a move counts as tried only if Equals
 			// treats it as the same as a child's move.
@@ -196,14 +196,14 @@ namespace Scopa.Bot.MCTS {
 		public IISTreeNode AddChild(IBotMove move, int player) {
 			var node = new ISScopaNode(parent: this, move: move, player: player);
 			node.selection = selection;
-			childrens.Add(node);
+			children.Add(node);
 			return node;
 		}
 
 		public IISTreeNode SelectChild(List<IBotMove> moves, double exploration = 0.75) {
 			// Only children whose move is legal in the current determinization compete; the caller
 			// makes sure at least one exists.
-			var valid = childrens.Where(c => moves.Contains(c.Move)).ToList();
+			var valid = children.Where(c => moves.Contains(c.Move)).ToList();
 			double max = UCT(valid[0], exploration);
 			var next = valid[0];
 			foreach (var child in valid) {
@@ -237,9 +237,9 @@ namespace Scopa.Bot.MCTS {
 
 		private IBotMove RobustChildMove() {
 			// This throws if the search ran no iterations and the root has no children.
-			var next = childrens[0];
+			var next = children[0];
 			int max = next.Visited;
-			foreach (var child in childrens) {
+			foreach (var child in children) {
 				if (child.Visited > max) {
 					max = child.Visited;
 					next = child;

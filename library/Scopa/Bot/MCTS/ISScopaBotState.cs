@@ -16,10 +16,10 @@ namespace Scopa.Bot.MCTS
         private Card goldThree = Card.Get((int)Ranks.Three, Suits.Golds);
         protected Game game;
         private IMCTSSimulation simulation;
-        public ISScopaBotState(Game game, IMCTSSimulation sim)
+        public ISScopaBotState(Game game, IMCTSSimulation simulation)
         {
             this.game = game;
-            simulation = sim;
+            this.simulation = simulation;
         }
 
         //Gets the actions you can do this turn
@@ -321,19 +321,19 @@ namespace Scopa.Bot.MCTS
         /// </summary>
         private List<IBotMove> FilterPossibilities(int c, List<List<int>> possibilities)
         {
-            List<IBotMove> denari = new List<IBotMove>();
+            List<IBotMove> captureMoves = new List<IBotMove>();
             List<IBotMove> standard = new List<IBotMove>();
             foreach (var capture in possibilities)
             {
                 //add a new move to our player
-                denari.Add(new ScopaMove()
+                captureMoves.Add(new ScopaMove()
                 {
                     PlayerId = PlayerToMove(),
                     PlayedCard = c,
                     Takens = new List<int>(capture)
                 });
             }
-            foreach (var move in denari)
+            foreach (var move in captureMoves)
             {
                 Card playedCard = Card.Get(move.PlayedCard);
                 //if you are close to make your script do it
@@ -390,7 +390,7 @@ namespace Scopa.Bot.MCTS
                     continue;
                 }
             }
-            return standard.Count == 0 ? denari : standard;
+            return standard.Count == 0 ? captureMoves : standard;
         }
 
         /// <summary>
@@ -597,51 +597,51 @@ namespace Scopa.Bot.MCTS
              * distribuendole ad ogni azione di ogni giocatore
              * si converge alla soluzione per infinite iterazioni.
              */
-            int cPlayer = game.GameState.CurrentPlayer.Id;
+            int owner = game.GameState.CurrentPlayer.Id;
             Game copy = game.Clone();
             // The arrays are sized for at most four seats.
-            int[] pcards = new int[4];
-            List<int> cs = new List<int>();
+            int[] handSizes = new int[4];
+            List<int> pool = new List<int>();
             for (int i = 0; i < copy.MatchState.numberOfPlayers; i++)
             {
-                if(i != cPlayer)
+                if(i != owner)
                 {
-                    pcards[i] = copy.GameState.ZoneById(i).Cards.Count;
-                    cs.AddRange(copy.GameState.ZoneById(i).Cards);
+                    handSizes[i] = copy.GameState.ZoneById(i).Cards.Count;
+                    pool.AddRange(copy.GameState.ZoneById(i).Cards);
                     copy.GameState.ZoneById(i).RemoveCards(copy.GameState.ZoneById(i).Cards);
                 }
             }
-            cs.AddRange(copy.GameState.Deck.Cards);
+            pool.AddRange(copy.GameState.Deck.Cards);
             copy.GameState.Deck.RemoveCards(copy.GameState.Deck.Cards);
-            cs.Shuffle();
-            List<int>[] pl = new List<int>[4];
-            for (int i = 0; i < pl.Length; i++)
+            pool.Shuffle();
+            List<int>[] hands = new List<int>[4];
+            for (int i = 0; i < hands.Length; i++)
             {
-                if (i != cPlayer)
+                if (i != owner)
                 {
-                    pl[i] = new List<int>();
+                    hands[i] = new List<int>();
                 }
             }
-            for (int i = 0; i < pl.Length; i++)
+            for (int i = 0; i < hands.Length; i++)
             {
-                if(i != cPlayer)
+                if(i != owner)
                 {
                     //prendi primi tot perche sopra sono mischiate
-                    pl[i].AddRange(cs.Take(pcards[i]));
+                    hands[i].AddRange(pool.Take(handSizes[i]));
                     //rimuovi
-                    cs.RemoveAll(c => pl[i].Contains(c));
+                    pool.RemoveAll(c => hands[i].Contains(c));
                 }
             }
             //IMPORTANT: dobbiamo pure inserire le carte rimodellate ancora nel gioco
             for (int i = 0; i < copy.MatchState.numberOfPlayers; i++)
             {
-                if (i != cPlayer)
+                if (i != owner)
                 {
-                    copy.GameState.ZoneById(i).AddCards(pl[i]);
+                    copy.GameState.ZoneById(i).AddCards(hands[i]);
                 }
             }
             //remix the deck
-            copy.GameState.Deck.AddCards(cs);
+            copy.GameState.Deck.AddCards(pool);
             copy.GameState.Deck.Cards.Shuffle();
             return new ISScopaBotState(copy, simulation);
         }

@@ -7,7 +7,7 @@ using System.Diagnostics ;
 namespace Scopa.Bot.MCTS {
 	public class MCTSBot : IMCTSBot, IBot {
 		private bool stop = false;
-		public MCTSBot(int i = 1000) => Iterations = i;
+		public MCTSBot(int iterations = 1000) => Iterations = iterations;
 
 		public int Iterations
 		{ get; set; }
@@ -182,36 +182,36 @@ namespace Scopa.Bot.MCTS {
 			Game clone = game.Clone();
 			// Cards are counted per seat so each opponent gets the same number back; there is room
 			// for at most four players.
-			int[] zones = new int[] { 0, 0, 0, 0 };
+			int[] handSizes = new int[] { 0, 0, 0, 0 };
 			List<int> notOwnedCards = new List<int>();
 			int i;
 			for (i = 0; i < clone.MatchState.numberOfPlayers; i++) {
 				if (i != owner) {
-					zones[i] = clone.GameState.ZoneById(i).Cards.Count;
+					handSizes[i] = clone.GameState.ZoneById(i).Cards.Count;
 					notOwnedCards.AddRange(clone.GameState.ZoneById(i).Cards);
 					clone.GameState.ZoneById(i).RemoveCards(clone.GameState.ZoneById(i).Cards);
 				}
 			}
 
 			notOwnedCards.Shuffle();
-			List<int>[] pl = new List<int>[4];
-			for (int j = 0; j < pl.Length; j++) {
+			List<int>[] hands = new List<int>[4];
+			for (int j = 0; j < hands.Length; j++) {
 				if (j != owner) {
-					pl[j] = new List<int>();
+					hands[j] = new List<int>();
 				}
 			}
-			for (int k = 0; k < pl.Length; k++) {
+			for (int k = 0; k < hands.Length; k++) {
 				if (k != owner) {
-					pl[k].AddRange(notOwnedCards.Take(zones[k]));
+					hands[k].AddRange(notOwnedCards.Take(handSizes[k]));
 					// Cards dealt to this seat are removed from the pool so no card is given to
 					// two seats.
-					notOwnedCards.RemoveAll(c => pl[k].Contains(c));
+					notOwnedCards.RemoveAll(c => hands[k].Contains(c));
 				}
 			}
 
 			for (int l = 0; l < clone.MatchState.numberOfPlayers; l++) {
 				if (l != owner) {
-					clone.GameState.ZoneById(l).AddCards(pl[l]);
+					clone.GameState.ZoneById(l).AddCards(hands[l]);
 				}
 			}
 			// The deck is reshuffled too, so hidden future draws differ between determinizations.

@@ -4,7 +4,7 @@ using System.Linq ;
 
 namespace Scopa.Bot.MCTS {
 	public class ScopaNode : ITreeNode {
-		private List<ScopaNode> childrens;
+		private List<ScopaNode> children;
 		private List<ScopaMove> legalMoves;
 		private double reward;
 
@@ -13,7 +13,7 @@ namespace Scopa.Bot.MCTS {
 
 			legalMoves = new List<ScopaMove>();
 			state.GetAvailableMoves().ForEach(m => legalMoves.Add(m as ScopaMove));
-			childrens = new List<ScopaNode>();
+			children = new List<ScopaNode>();
 
 			Visited = 0;
 			reward = 0;
@@ -35,7 +35,7 @@ namespace Scopa.Bot.MCTS {
 		}
 
 		public bool HasChildren() {
-			return childrens.Count > 0;
+			return children.Count > 0;
 		}
 
 		public ITreeNode Parent
@@ -56,7 +56,7 @@ namespace Scopa.Bot.MCTS {
 		/// </summary>
 		public ITreeNode AddChild(IBotMove move, IBotState state) {
 			var node = new ScopaNode(state.Clone() as ScopaBotState, move as ScopaMove, this);
-			childrens.Add(node);
+			children.Add(node);
 			return node;
 		}
 
@@ -68,7 +68,7 @@ namespace Scopa.Bot.MCTS {
 			double max = -1000;
 			ScopaNode next = null;
 
-			foreach (ScopaNode child in childrens) {
+			foreach (ScopaNode child in children) {
 				// UCT is mean reward plus an exploration term. For example, with a reward of 6
 				// over 3 visits and a parent with 10 visits, it is 2 + sqrt(2·ln10/3), about 3.24.
 				double uct = GetUCT(this, child);
@@ -101,7 +101,7 @@ namespace Scopa.Bot.MCTS {
 		private IBotMove MaxChildMove() {
 			ScopaNode node = null;
 			double score = -1000;
-			foreach (ScopaNode child in childrens) {
+			foreach (ScopaNode child in children) {
 				if (child.reward > score) {
 					score = child.reward;
 					node = child;
@@ -117,7 +117,7 @@ namespace Scopa.Bot.MCTS {
 		private IBotMove RobustChildMove() {
 			ScopaNode node = null;
 			int visits = -1000;
-			foreach (ScopaNode child in childrens) {
+			foreach (ScopaNode child in children) {
 				if (child.Visited > visits) {
 					visits = child.Visited;
 					node = child;
