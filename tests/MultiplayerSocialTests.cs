@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Scopa.Tests
 {
-    /// <summary>Invites, friends, messages, lobby and connection recovery (issue 8).</summary>
+    /// <summary>Invites, friends, messages, lobby and connection recovery.</summary>
     public partial class MultiplayerTests
     {
         readonly ManualTimer timer = new ManualTimer();
